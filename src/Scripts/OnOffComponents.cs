@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class OnOffComponents : MonoBehaviour
+{
+	public InteractionBase[]	m_components;
+}
