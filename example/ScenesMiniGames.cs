@@ -97,7 +97,8 @@ public static partial class Scenes {
                 found[i] = MiniGameObject(root, names[i], places[i], c_hiddenObjectsID, i);
                 icons[i] = Texture("icon_" + names[i]);
             }
-            Cutscene win = Add<Cutscene>(Obj("WinCutscene", root), c => c.m_elements.Add(SpeechBubble("speech_03", anchor)));
+            GameObject winGo = Obj("WinCutscene", root);
+            Cutscene win = Add<Cutscene>(winGo, c => c.m_elements.Add(SpeechBubble(winGo, "speech_03", anchor)));
             InteractableSoundPlayer cancel = Add<InteractableSoundPlayer>(Obj("CancelSound", root), s => {
                 s.m_name = "CancelSound";
                 s.m_audioClip = Clip("minigame_cancel", 1f);
@@ -112,7 +113,7 @@ public static partial class Scenes {
                 g.m_cutsceneWin = win;
             });
             game.m_cutsceneIntro = root.GetComponent<Cutscene>();
-            game.m_cutsceneIntro.m_elements.Add(SpeechBubble("speech_01", anchor));
+            game.m_cutsceneIntro.m_elements.Add(SpeechBubble(root, "speech_01", anchor));
             HiddenObjectsGUI gui = root.GetComponent<HiddenObjectsGUI>();
             gui.m_tutorialStringID = "tut_minigame_hiddenobjects";
             gui.m_tutorialIllustration = Texture("tutorial_minigame_hiddenobjects_illu");
@@ -137,13 +138,13 @@ public static partial class Scenes {
         return progress;
     }
 
-    // A cutscene element showing the speech bubble with a localized string at a place (an embedded ScriptableObject of the
-    // cutscene, as the cutscene editor makes them).
-    public static CSE_SpeechBubble SpeechBubble(string stringID, Transform target) {
-        CSE_SpeechBubble e = ScriptableObject.CreateInstance<CSE_SpeechBubble>();
-        e.m_sParam = stringID;
-        e.m_trTarget = target;
-        return e;
+    // A cutscene element showing the speech bubble with a localized string at a place (a component beside the cutscene,
+    // as the cutscene editor adds them).
+    public static CSE_SpeechBubble SpeechBubble(GameObject cutscene, string stringID, Transform target) {
+        return Add<CSE_SpeechBubble>(cutscene, e => {
+            e.m_sParam = stringID;
+            e.m_trTarget = target;
+        });
     }
 
     // The Resources the minigame code loads: launch icon, GUI icon, speech bubble, the sequence game's note icons (each

@@ -33,7 +33,7 @@ public class CutsceneTests : GameTest {
         anchor.position = new Vector3(0f, 3f, 19f);
         GameObject go = Scenes.Obj("Intro", null);
         CutsceneReceiverProbe probe = Scenes.Add<CutsceneReceiverProbe>(go);
-        Cutscene cutscene = Scenes.Add<Cutscene>(go, c => c.m_elements.Add(Scenes.SpeechBubble("speech_02", anchor)));
+        Cutscene cutscene = Scenes.Add<Cutscene>(go, c => c.m_elements.Add(Scenes.SpeechBubble(go, "speech_02", anchor)));
         cutscene.Initialize(probe, "IntroComplete");
         cutscene.StartCutscene(1f);
 

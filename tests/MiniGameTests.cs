@@ -52,7 +52,9 @@ public class MiniGameTests : GameTest {
         RunTo(23.9f);
         HiddenObjectsGame game = Assert.IsType<HiddenObjectsGame>(MiniGameManager.CurrentGame);
         Assert.Equal("Hidden Hidden", Launchers(Scenes.c_hiddenObjectsID));
-        Assert.Equal(LocaStringProvider.GetLocalizedString("speech_01"), GameObject.Find("MiniGameSpeechBubble(Clone)").GetComponentInChildren<TextMesh>().text);
+        GameObject bubble = GameObject.Find("MiniGameSpeechBubble(Clone)");
+        Assert.Equal(LocaStringProvider.GetLocalizedString("speech_01"), bubble.GetComponentInChildren<TextMesh>().text);
+        Assert.Same(game.transform, bubble.transform.parent.parent);           // at the live game's anchor, not the prefab's
         Assert.False(InputManager.GetInstance().m_inputEnabled);               // the intro cutscene holds the input
 
         Click(24f, new Vector2(640f, 600f));                                   // the bubble goes, the game begins
@@ -79,6 +81,7 @@ public class MiniGameTests : GameTest {
         Assert.NotNull(bundle.m_instance);                                     // unloaded 1.5 s after the end
         RunTo(32.2f);
         Assert.True(bundle.m_instance == null);                              // destroyed
+        Assert.True(bubble == null);                                           // the bubble with it
         Assert.Equal(SceneAssetbundle.LoadState.unloaded, bundle.m_loadState);
     }
 

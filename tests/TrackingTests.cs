@@ -1,5 +1,6 @@
 // J24 Analytics: Tracking's events reach the FlurryAgent stand-in (none in the editor), session counts persist,
-// minigame events, the time-weighted average zoom level, and TestFlightSDK checkpoints.
+// the session ended when the game quits, minigame events, the time-weighted average zoom level, and TestFlightSDK
+// checkpoints.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,12 @@ public class TrackingTests : GameTest {
         Assert.Equal(1, PlayerPrefs.GetInt("LL_trck_firstSession", 0));
         Assert.True(Logged("TestFlight: checkpoint passed: Start"));
         Assert.True(Logged("TestFlight: checkpoint passed: Aktiviert MenuSoundOn"));
+
+        Do("key Escape");                           // quitting tears the scene down: Tracking ends the session
+        Do("click QuitButton", 2f);
+        Assert.True(Player.quitRequested);
+        Assert.False(FlurryAgent.Instance.SessionActive);
+        Assert.True(Logged("Flurry END SESSION"));
     }
 
     [Theory]

@@ -152,17 +152,4 @@ namespace UnityEngine {
             return Player.Find(type, true);
         }
     }
-
-    public class ScriptableObject : Object {
-        public static ScriptableObject CreateInstance(Type type) {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Player.SendMessageTo(so, "Awake", null);
-            Player.SendMessageTo(so, "OnEnable", null);
-            return so;
-        }
-
-        public static T CreateInstance<T>() where T : ScriptableObject {
-            return (T)CreateInstance(typeof(T));
-        }
-    }
 }

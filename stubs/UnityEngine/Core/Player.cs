@@ -611,6 +611,15 @@ namespace UnityEngine {
                     SendToObject(go, "OnApplicationQuit", null);
                 }
             }
+            // then the scene is torn down: every object, DontDestroyOnLoad ones too, gets OnDisable, then OnDestroy
+            foreach (GameObject go in s_objects.ToArray()) {
+                DeactivateObject(go);
+            }
+            foreach (GameObject go in s_objects.ToArray()) {
+                if (!go.m_destroyed && ReferenceEquals(go.transform.m_parent, null)) {
+                    DestroyGameObject(go);
+                }
+            }
             quitRequested = true;
         }
     }

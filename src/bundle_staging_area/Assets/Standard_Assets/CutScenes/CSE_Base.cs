@@ -2,11 +2,12 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Base class of all cutscene elements (CSE): one step of a Cutscene with its generic parameters.
+/// Base class of all cutscene elements (CSE): one step of a Cutscene with its generic parameters, a component beside it
+/// (cloned with the cutscene, its target remapped into the clone).
 /// The Get_ properties name the parameters an element uses (empty: not used), Run() plays the element.
 /// </summary>
 [System.Serializable]
-public abstract class CSE_Base : ScriptableObject
+public abstract class CSE_Base : MonoBehaviour
 {
     public bool m_blockParam = true;
     public bool m_bParam1 = false;
