@@ -7,9 +7,13 @@ public static partial class Scenes {
     // The main camera's CameraScrolling as the scene sets it (called from BuildLevel1). A drag moves the world about
     // with the finger at the tablet's zoom (world plane 26.4 in front: 40 units across 1024 px); a flick glides for
     // under a second; a spread of 300 px zooms in by about 2 of the 4 units allowed, over-pinching springs back to 3
-    // (out: 5 of 6).
+    // (out: 5 of 6). The limits narrow by tan(half the fov) a unit the camera backs off: at the farthest pinch out
+    // (z -12.4 on a tablet) they still hold a place between them, up to a 16:9 screen.
     public static void ScrollValues(CameraScrolling s) {
-        s.m_limitNegY = -4f;        // the scene's lower limit (the script's default +4 equals the upper one)
+        s.m_limitNegX = -13f;
+        s.m_limitPosX = 13f;
+        s.m_limitNegY = -7.5f;
+        s.m_limitPosY = 7.5f;
         s.m_inputSpeed = 4500f;
         s.m_drag = 5f;
         s.m_speedCap = 30f;

@@ -143,21 +143,21 @@ public static partial class Scenes {
         });
     }
 
-    // A transition: curtain quads and an Animation holding its enter and leave clips (the enter clip the default).
+    // A transition: curtain quads and an Animation holding its one clip, the default (Transition plays the default clip
+    // and sets its progress): played forwards on the way in, backwards on the way out.
     static Transition BuildTransition(GameObject parent, string name, Vector3 position) {
         GameObject go = Obj(name, parent);
         go.transform.position = position;
         Quad(Obj("CurtainLeft", go), "TransitionCurtain").transform.localPosition = new Vector3(-0.5f, 0f, 0f);
         Quad(Obj("CurtainRight", go), "TransitionCurtain").transform.localPosition = new Vector3(0.5f, 0f, 0f);
-        AnimationClip enter = new AnimationClip("TransitionEnter", 2f);
-        AnimationClip leave = new AnimationClip("TransitionLeave", 1.5f);
+        AnimationClip clip = new AnimationClip("TransitionCurtains", 2f);
         Animation anim = Add<Animation>(go);
-        anim.clip = enter;
-        anim.AddClip(leave, leave.name);
+        anim.clip = clip;
         anim.playAutomatically = false;
         return Add<Transition>(go, t => {
-            t.m_enterAnimation = enter;
-            t.m_leaveAnimation = leave;
+            t.m_enterAnimation = clip;
+            t.m_leaveAnimation = clip;
+            t.m_reverseLeaveAnimation = true;
             t.m_enterClip = Clip("transition_enter", 2f);
             t.m_leaveClip = Clip("transition_leave", 1.5f);
         });

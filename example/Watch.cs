@@ -29,6 +29,7 @@ public class Watch {
         Add("stage", () => GameManager.GetInstance == null || GameManager.GetInstance.GetCurrentStage == null ? null
             : GameManager.GetInstance.GetCurrentStage.name);
         Add("menu loaded", () => GameManager.GetInstance == null ? null : GameManager.GetInstance.FinishedLoadingInitialStage.ToString());
+        Add("transition", () => Say<Transition>(Transition));
         Add("camera animation", () => Camera.main == null || Camera.main.animation == null ? null
             : (Camera.main.animation.isPlaying ? "playing" : "stopped"));
         Add("GameState", () => GameManager.GetInstance == null ? null : GameManager.GetInstance.GameState.ToString());
@@ -252,6 +253,12 @@ public class Watch {
         bool still = at == m_dlcAt;
         m_dlcAt = at;
         return !still ? null : !dlc.m_DLCScreenGrp.activeSelf ? "hidden" : "shown at x " + F(at.x) + ", close button at x " + F(at.y);
+    }
+
+    // The stage's transition: its clip playing forwards or backwards, or still.
+    static string Transition(Transition transition) {
+        AnimationState state = transition.animation[transition.animation.clip.name];
+        return !state.enabled || state.speed == 0f ? "still" : "playing " + state.clip.name + (state.speed < 0f ? " backwards" : " forwards");
     }
 
     // The credits: hidden, or scrolling once faded in (nothing while they fade).

@@ -56,7 +56,7 @@ public class DeviceTests : GameTest {
         // phone: 54.33 after Init; the menu's load (UpdateCameraFOV) fits the 16:9 screen: 46.07, limits narrowed
         Assert.Equal(46.068f, Camera.main.fieldOfView, 2);
         CameraScrolling cs = Camera.main.GetComponent<CameraScrolling>();
-        Assert.Equal(8.9498f, cs.m_limitPosX, 3);
+        Assert.Equal(11.9498f, cs.m_limitPosX, 3);
         Assert.Equal(-cs.m_limitPosX, cs.m_limitNegX);
         Assert.False(DeviceSelector.IsMuted);   // no device volume call here
     }

@@ -9,9 +9,9 @@ using Xunit;
 public class ScrollTests : GameTest {
     const float c_z = -6.4f;    // the camera's z in the stage on a tablet (CameraScrolling.m_pinchOffsetIPad)
 
-    // CameraScrolling's right limit at the camera's z: m_limitPosX 10 + tan(half the horizontal fov) * z (fov 60, 4:3).
+    // CameraScrolling's right limit at the camera's z: m_limitPosX 13 + tan(half the horizontal fov) * z (fov 60, 4:3).
     static float LimitX(float z) {
-        return 10f + Mathf.Tan(30f * Mathf.Deg2Rad) * 4f / 3f * z;
+        return 13f + Mathf.Tan(30f * Mathf.Deg2Rad) * 4f / 3f * z;
     }
 
     static Vector3 Cam {
@@ -58,10 +58,11 @@ public class ScrollTests : GameTest {
 
     // On Android the touches drive the input (the mouse alone does nothing); spreading two fingers zooms in towards
     // m_pinchInLimit (4) without reaching it, then springs back to m_maxDynPinch (3); zoomed in, the limits are wider.
+    // Pinched out as far as it goes, it springs back to m_minDynPinch (-5) and comes to rest inside the limits.
     [Fact]
     public void OnAndroidTouchesDragAndPinchWithinThePinchLimits() {
-        Boot("--platform", "Android", c_enterStage,
-            "22.0 drag 900 400 300 400 10", "23.0 pinch 640 400 100 1100 15", "28.0 drag 900 400 300 400 10");
+        Boot("--platform", "Android", c_enterStage, "22.0 drag 900 400 300 400 10", "23.0 pinch 640 400 100 1100 15",
+            "28.0 drag 900 400 300 400 10", "32.0 pinch 640 400 1200 20 30", "34.0 pinch 640 400 1200 20 30");
         RunTo(21.9f);
         RunTo(23f, false);
         Assert.Equal(0f, Cam.x);
@@ -76,6 +77,14 @@ public class ScrollTests : GameTest {
         RunTo(31f);
         Assert.InRange(Cam.x, LimitX(c_z) + 0.5f, LimitX(c_z + 3f));
         Assert.InRange(AverageZoom, c_z + 0.1f, zMax);     // a mean over time of the zoom levels it was sent
+        RunTo(40f);
+        Vector3 rest = Cam;
+        Frame();
+        Near(rest, Cam, 0.0001f);
+        Assert.Equal(c_z - 5f, Cam.z, 2);
+        foreach (string side in new string[] { "Left", "Right", "Top", "Bottom" }) {
+            Assert.False(Border(side), side);
+        }
     }
 
     // In the editor O and I zoom by 0.333 a second times m_pinchInputScale (12), eased towards the in limit 4: each frame

@@ -41,6 +41,10 @@ public class StageTests : GameTest {
         Do("click BookmarkArrowButton");                                // rolls the bookmark slider out
         Do("click BackButton", 0.5f);
         Assert.False(InputManager.GetInstance().m_inputEnabled);       // the flight back has begun
+        Transition transition = Find<Transition>();
+        Assert.True(Until(GameManager.GameStates.Transition, 6f));
+        AnimationState leave = transition.animation[transition.m_leaveAnimation.name];
+        Assert.True(leave.enabled && leave.speed < 0f, "the leave animation plays backwards");
         Assert.True(Until(GameManager.GameStates.Menu, 12f));
         Assert.IsType<StageMap>(GameManager.GetInstance.GetCurrentStage);
         Assert.Null(GameObject.Find("Burghof(Clone)"));

@@ -7,9 +7,6 @@ namespace UnityEngine {
         private byte[] m_bytes = new byte[0];
         private string m_text;
 
-        public TextAsset() {
-        }
-
         // Stand-in for the host (Unity 2017 has it too): a text asset made in code, e.g. for a serialized field.
         public TextAsset(string text) {
             m_text = text ?? string.Empty;

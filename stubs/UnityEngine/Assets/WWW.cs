@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 
 namespace UnityEngine {
-    public sealed class WWW : IDisposable {
+    public sealed class WWW {
         private const int c_timeoutSeconds = 10;
 
         private readonly string m_url;
@@ -85,9 +85,6 @@ namespace UnityEngine {
                 return;
             }
             tex.LoadImage(m_bytes);
-        }
-
-        public void Dispose() {
         }
 
         private void Fetch() {

@@ -21,12 +21,6 @@ namespace UnityEngine {
             m_components.Add(m_transform);
         }
 
-        public GameObject(string name, params Type[] components) : this(name) {
-            foreach (Type t in components) {
-                AddComponent(t);
-            }
-        }
-
         public Transform transform { get { return m_transform; } }
         public GameObject gameObject { get { return this; } }
 

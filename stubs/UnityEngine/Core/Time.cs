@@ -12,7 +12,6 @@ namespace UnityEngine {
         public static float deltaTime { get { return s_deltaTime; } }
         public static float realtimeSinceStartup { get { return s_realtime; } }
         public static int frameCount { get { return s_frameCount; } }
-        public static float fixedDeltaTime { get; set; }
 
         public static float timeScale {
             get { return s_timeScale; }
@@ -32,7 +31,6 @@ namespace UnityEngine {
             s_realtime = 0f;
             s_timeScale = 1f;
             s_frameCount = 0;
-            fixedDeltaTime = 0.02f;
         }
     }
 }
