@@ -5,7 +5,8 @@
 // Level 1 (top level):
 //   DialogCamera          Camera (depth 20) at (0, 2000, 0) looking along +z, out of the world's sight, and the UIManager
 //                         that taps the dialogs' buttons
-//     LicenseDialog       CheckAndShowDialog (its child LicenseDialogPanel is the dialog), 5 units in front
+//     LicenseDialog       CheckAndShowDialog (its child LicenseDialogPanel is the dialog), 5 units in front, with its
+//                         RegisterGUICollider (a box over the whole screen that keeps the game's input out while it shows)
 //     QuitAppGUI          QuitAppGUI (tag QuitAppGUI; the Escape/back key shows it), 4 units in front, with its
 //                         RegisterGUICollider (a box over the dialog that keeps world clicks out while it shows) and the
 //                         dialog: QuitDialogPanel, QuitButton (-> QuitApp), CancelButton (-> CancelQuitDialog)
@@ -33,7 +34,12 @@ public static partial class Scenes {
         GameObject lvl = Obj("LicenseDialog", camGo);
         lvl.transform.localPosition = new Vector3(0f, 0f, 5f);
         Quad(Obj("LicenseDialogPanel", lvl), "LicenseDialogPanel").transform.localScale = new Vector3(3f, 2f, 1f);
-        CheckAndShowDialog licence = Add<CheckAndShowDialog>(lvl);
+        Add<BoxCollider>(lvl).size = new Vector3(20f, 12f, 0.01f);
+        RegisterGUICollider lvlReg = Add<RegisterGUICollider>(lvl, r => {
+            r.m_guiCamera = cam;
+            r.m_autoEnable = false;
+        });
+        CheckAndShowDialog licence = Add<CheckAndShowDialog>(lvl, l => Set(l, "m_regGUICollider", lvlReg));
 
         GameObject quit = Obj("QuitAppGUI", camGo);
         quit.tag = "QuitAppGUI";

@@ -23,8 +23,8 @@ public class DialogTests : OverlayTest {
         return true;
     }
 
-    // The back key shows the dialog over the stage: the tutorial fades out, the licence dialog is paused, and world
-    // clicks under the dialog are kept out; cancel restores all; the back key again hides it; quit ends the game.
+    // The back key shows the dialog over the stage: the tutorial fades out and world clicks under the dialog are kept
+    // out; cancel restores all; the back key again hides it; quit ends the game.
     [Fact]
     public void J17_BackKeyShowsTheQuitDialogAndQuitEndsTheGame() {
         BootToMenu(false);
@@ -32,22 +32,17 @@ public class DialogTests : OverlayTest {
         TutorialManager tut = Tutorial;
         Assert.True(Until(() => Shown(tut), 2f));
         QuitAppGUI quit = Find<QuitAppGUI>();
-        CheckAndShowDialog licence = Find<CheckAndShowDialog>();
         Assert.True(Down(quit));
 
         Do("key Escape");
         Assert.True(Up(quit));
         Assert.True(Hidden(tut));
-        Assert.False(licence.IsVisible);
-        Assert.True(Down(licence));
         Do("click Rooster");                                                      // under the dialog
         Assert.False(Logged("ClickableObject activated: Rooster"));
 
         Do("click CancelButton");
         Assert.True(Down(quit));
         Assert.True(Shown(tut));
-        Assert.True(licence.IsVisible);
-        Assert.True(Up(licence));
         Do("click Rooster");
         Assert.True(Logged("ClickableObject activated: Rooster"));
 
@@ -76,21 +71,29 @@ public class DialogTests : OverlayTest {
         Assert.False(Tutorial.m_tutCamera.enabled);
     }
 
-    // The licence stand-in refuses: the refusal is tracked and the dialog shows from the start; the quit dialog
-    // pauses it and gives it back.
+    // The licence stand-in refuses: the refusal is tracked and the dialog shows from the start, keeping a click and a
+    // drag out of the world; the back key still reaches the quit dialog, which pauses it and gives it back on cancel.
     [Fact]
-    public void J18_LicenceRefusalIsTrackedAndShownAndTheQuitDialogPausesIt() {
-        BootToMenu(false);
+    public void J18_LicenceDialogKeepsTheInputOutAndTheQuitDialogPausesIt() {
+        BootToLicenceDialog(null);
+        Assert.True(Until(GameManager.GameStates.Menu, 12f), "not in the menu");
         CheckAndShowDialog licence = Find<CheckAndShowDialog>();
         Assert.True(licence.IsVisible);
         Assert.True(Up(licence));
         Assert.True(Logged("License check: not licensed (1)"));
         Assert.True(Logged("Flurry: event LicenseVerfication {Status=No License}"));
 
+        Vector3 camera = Camera.main.transform.position;
+        Do("click StageTarget_Burghof");
+        Do("drag 700 400 200 400");
+        Assert.Equal(GameManager.GameStates.Menu, GameManager.GetInstance.GameState);
+        Assert.Equal(camera, Camera.main.transform.position);
+
         Do("key Escape");
+        Assert.True(Up(Find<QuitAppGUI>()));
         Assert.False(licence.IsVisible);
         Assert.True(Down(licence));
-        Do("key Escape");
+        Do("click CancelButton");
         Assert.True(licence.IsVisible);
         Assert.True(Up(licence));
     }

@@ -85,13 +85,21 @@ public abstract class GameTest : IDisposable {
     protected bool m_touch;
 
     /// <summary>Starts the example host as a player does, with this test's data folder: options and timed input entries
-    /// as on the host's command line ("--platform", "Android", "--editor", "12.0 click StageTarget_Burghof").</summary>
+    /// as on the host's command line ("--platform", "Android", "--editor", "12.0 click StageTarget_Burghof"); then the
+    /// test's own step behind the licence dialog.</summary>
     protected void Boot(params string[] args) {
         Boot(null, args);
     }
 
     /// <summary>The same, running beforeStart after the host's set-up, before level 0 loads.</summary>
     protected void Boot(Action beforeStart, params string[] args) {
+        BootToLicenceDialog(beforeStart, args);
+        BehindLicenceDialog();
+    }
+
+    /// <summary>Starts the example host as a player does; the licence stand-in refuses and its dialog keeps the game's
+    /// input out, as in the start.</summary>
+    protected void BootToLicenceDialog(Action beforeStart, params string[] args) {
         HostOptions options = HostOptions.Parse(args);
         options.m_dataFolder = m_dataFolder;
         Host.Setup(options);
@@ -102,6 +110,13 @@ public abstract class GameTest : IDisposable {
             beforeStart();
         }
         Player.Start();
+    }
+
+    /// <summary>The test's own step behind the licence dialog: frames until it shows, then it is paused, as the quit
+    /// dialog pauses it.</summary>
+    static void BehindLicenceDialog() {
+        Assert.True(Until(() => Find<CheckAndShowDialog>() != null && Find<CheckAndShowDialog>().IsVisible, 1f), "no licence dialog");
+        Find<CheckAndShowDialog>().Pause();
     }
 
     /// <summary>Boot as a new player (no stage tutorial passed) or a returning one (all passed), then frames until the menu.</summary>

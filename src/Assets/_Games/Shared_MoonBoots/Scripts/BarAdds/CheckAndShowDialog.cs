@@ -2,10 +2,14 @@ using UnityEngine;
 
 /// <summary>
 /// Checks the license (Google Play LVL) on start, tracks the result and shows the license dialog (child objects)
-/// when the game is not licensed. Can be paused while another dialog is open (QuitAppGUI).
+/// when the game is not licensed; while shown, its GUI collider keeps the game's input out. Can be paused while another
+/// dialog is open (QuitAppGUI).
 /// </summary>
 public class CheckAndShowDialog : MonoBehaviour
 {
+    [SerializeField]
+    private RegisterGUICollider m_regGUICollider = null;
+
     private bool m_isVisible = false;
     private bool m_isPaused = false;
 
@@ -52,6 +56,16 @@ public class CheckAndShowDialog : MonoBehaviour
         for (int i = 0; i < transform.childCount; ++i)
         {
             transform.GetChild(i).gameObject.SetActive(show);
+        }
+
+        // Input on the dialog only while it shows
+        if (show)
+        {
+            m_regGUICollider.Enable();
+        }
+        else
+        {
+            m_regGUICollider.Disable();
         }
     }
 }
