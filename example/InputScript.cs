@@ -231,7 +231,7 @@ public class InputScript {
     // else the main camera.
     public static Vector2? ScreenPointOf(string name) {
         GameObject go = GameObject.Find(name);
-        Camera cam = Camera.main;
+        Camera cam = null;
         if (go == null) {
             return null;
         }
@@ -246,6 +246,9 @@ public class InputScript {
                 && v.z > other.nearClipPlane && v.z < other.farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f) {
                 cam = other;
             }
+        }
+        if (cam == null) {
+            cam = Camera.main;
         }
         if (cam == null) {
             return null;

@@ -15,13 +15,18 @@ public class InteractableLogicTests : GameTest {
         return string.Join(" ", Array.ConvertAll(p, x => x.m_calls.Count));
     }
 
-    // Random: picks by probability; m_multiShot distinct receivers a play; never one of the last N picks again.
+    // Random: picks by probability; m_multiShot distinct receivers a play; never one of the last N picks again (when
+    // the likely picks are all recent, the fallback takes the receivers in turn).
     [Fact]
     public void RandomPicksByProbabilityMultiShotAndWithoutRetriggering() {
         Ia.Scene();
-        Probe[] a = Probes(3), b = Probes(3), c = Probes(2);
+        Probe[] a = Probes(3), b = Probes(3), c = Probes(2), d = Probes(3);
         InteractableRandom weighted = Random(a, 1, 0, 1f, 0f, 3f), multi = Random(b, 2, 0, 1f, 1f, 1f), alternate = Random(c, 1, 1, 1f, 1f);
+        InteractableRandom fallback = Random(d, 2, -1, 1f, 0f, 0f);
         Ia.Go();
+        fallback.InteractablePlay(0, 0);
+        fallback.InteractablePlay(0, 0);
+        Assert.Equal("2 1 1", Counts(d));
         string turns = "";
         for (int i = 0; i < 400; i++) {
             weighted.InteractablePlay(0, 0);

@@ -108,7 +108,8 @@ public class InteractableTests : GameTest {
         Assert.Empty(d.m_calls);
     }
 
-    // A ring of links without delay is cut at trace depth 20 (the editor warns); with a delay it runs on.
+    // A ring of links without delay is cut at trace depth 20 (the editor warns); with a delay it runs on. A ring of
+    // update receivers is cut there too.
     [Theory]
     [InlineData(0f, true)]
     [InlineData(0.1f, false)]
@@ -118,7 +119,10 @@ public class InteractableTests : GameTest {
         Probe a = P("A"), b = P("B");
         a.m_linkedReceiverList = new InteractableTarget[] { Ia.To(b, delay) };
         b.m_linkedReceiverList = new InteractableTarget[] { Ia.To(a, delay) };
+        a.m_updateReceiver = new Interactable[] { b };
+        b.m_updateReceiver = new Interactable[] { a };
         Ia.Go();
+        a.InteractableUpdate(0);
         a.InteractablePlay(0, 0);
         Run(3f);
         Assert.Equal(cut, a.m_calls.Count + b.m_calls.Count == 21);
@@ -293,7 +297,7 @@ public class InteractableTests : GameTest {
     }
 
     // A press on a clickable (InputManager's ray cast) spawns an element at the pressed point plus the fixed offset, for
-    // its life time.
+    // its life time; the spawner disabled and enabled again keeps its elements.
     [Fact]
     public void ElementSpawnerPlacesAnElementAtTheLastClickForItsLifeTime() {
         Camera cam = Ia.Scene();
@@ -318,7 +322,10 @@ public class InteractableTests : GameTest {
         Assert.Equal(2, shown.Length);
         Near(new Vector3(0.5f, -0.5f, -1f), shown[1].position, 0.02f);
         Assert.Equal(Vector3.one, shown[1].localScale);
+        spawner.enabled = false;
+        spawner.enabled = true;
         Run(0.6f);
         Assert.Single(spawner.GetComponentsInChildren<Transform>());
+        Assert.Equal(3, spawner.transform.childCount);
     }
 }

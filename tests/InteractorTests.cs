@@ -107,7 +107,7 @@ public class InteractorTests : GameTest {
         Camera cam = Ia.Scene();
         Ia.New<InputManager>("Input", i => i.m_inputEnabled = true);
         InteractableCloudAnimator plain = Cloud("Plain", -2f), pushed = Cloud("Pushed", 1f);
-        Ia.On<InteractorDragableObject>(pushed, d => d.m_receiverList = new InteractableTarget[] { Ia.To(pushed) });
+        Ia.On<InteractorDragableObject>(pushed, d => d.m_receiverList = new InteractableTarget[] { new InteractableTarget(), Ia.To(pushed) });
         Ia.Go();
         Run(0.8f);
         Input.mousePosition = cam.WorldToScreenPoint(pushed.transform.position);
@@ -133,9 +133,10 @@ public class InteractorTests : GameTest {
     }
 
     // The camera going in (at 0.6 s and 1.6 s) and out (at 1.1 s) of one of the trigger areas, checked every 0.2 s, acts
-    // as press and release.
+    // as press and release; a link without receiver is passed over.
     [Theory]
     [InlineData(Mode.ActivateOnPress, "play@0.63, play@1.73")]
+    [InlineData(Mode.ToggleOnPress, "play@0.63, stop@1.73")]
     [InlineData(Mode.ActivateOnRelease, "play@1.27")]
     [InlineData(Mode.DeactivateOnPress, "stop@0.63, stop@1.73")]
     [InlineData(Mode.WhilePressed, "play@0.63, stop@1.27, play@1.73")]
@@ -145,7 +146,7 @@ public class InteractorTests : GameTest {
         Ia.New<InteractorCameraPosition>("Area", c => {
             c.m_triggerMode = mode;
             c.m_triggerArea = new Rect[] { new Rect(30f, 30f, 5f, 5f), new Rect(-5f, -5f, 10f, 10f) };
-            c.m_receiverList = new InteractableTarget[] { Ia.To(p) };
+            c.m_receiverList = new InteractableTarget[] { new InteractableTarget(), Ia.To(p) };
         });
         Ia.Go();
         foreach (float x in new float[] { 20f, 0f, 20f, 0f }) {
@@ -153,6 +154,7 @@ public class InteractorTests : GameTest {
             Run(0.5f);
         }
         Assert.Equal(expected, Ia.Calls(p).Replace(" 0 d0", "").Replace(" d0", ""));
+        Assert.False(Logged("NullReferenceException"));
     }
 
     // A map item shows its stage's state from PlayerPrefs (or enters its default there), the pushed texture while

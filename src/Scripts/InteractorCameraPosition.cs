@@ -107,6 +107,8 @@ public class InteractorCameraPosition : Interactor
                                     Deactivate(true);
                                 else
                                     Activate();
+
+                                m_isActive = !m_isActive;
                             }
                             break;
                         case Interactor.TriggerMode.ToggleOnRelease:
@@ -116,6 +118,8 @@ public class InteractorCameraPosition : Interactor
                                     Deactivate(true);
                                 else
                                     Activate();
+
+                                m_isActive = !m_isActive;
                             }
                             break;
                         case Interactor.TriggerMode.WhilePressed:
@@ -198,7 +202,7 @@ public class InteractorCameraPosition : Interactor
         {
             for (int i = 0; i < m_receiverList.Length; i++)
             {
-                if (m_receiverList[i] != null)
+                if (m_receiverList[i].m_receiver != null)
                 {
                     if (m_receiverList[i].m_Stop2Start)
                         StartCoroutine(DelayedTrigger(m_receiverList[i].m_receiver, m_receiverList[i].m_delay, m_receiverList[i].m_parameter, 0));

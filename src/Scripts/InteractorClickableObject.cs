@@ -92,7 +92,7 @@ public class InteractorClickableObject : Interactor
         {
             for (int i = 0; i < m_receiverList.Length; i++)
             {
-                if (m_receiverList[i] != null)
+                if (m_receiverList[i].m_receiver != null)
                 {
                     if (m_receiverList[i].m_Stop2Start)
                         StartCoroutine(DelayedTrigger(m_receiverList[i].m_receiver, m_receiverList[i].m_delay, m_receiverList[i].m_parameter, 0));

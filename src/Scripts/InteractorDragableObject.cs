@@ -76,7 +76,7 @@ public class InteractorDragableObject : Interactor
         {
             for (int i = 0; i < m_receiverList.Length; i++)
             {
-                if (m_receiverList[i] != null)
+                if (m_receiverList[i].m_receiver != null)
                 {
                     if (m_receiverList[i].m_Stop2Start)
                         StartCoroutine(DelayedTrigger(m_receiverList[i].m_receiver, m_receiverList[i].m_delay, m_receiverList[i].m_parameter, 0));
@@ -108,7 +108,7 @@ public class InteractorDragableObject : Interactor
 		{
 			for (int i = 0; i < m_receiverList.Length; i++)
 			{
-				if (m_receiverList[i] != null)
+				if (m_receiverList[i].m_receiver != null)
 				{
 					m_receiverList[i].m_receiver.InteractableDrag(m_inputDeltaX, m_inputDeltaY);
 				}

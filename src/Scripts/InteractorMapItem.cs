@@ -139,6 +139,9 @@ public class InteractorMapItem : Interactor
         //we don't need pressed state, we want to use the real mouse button state
         m_triggerMode = TriggerMode.WhilePressed;
 
-        SetTexture();
+        if (enabled)
+        {
+            SetTexture();
+        }
     }
 }

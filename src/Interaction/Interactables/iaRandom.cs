@@ -89,7 +89,7 @@ public class InteractableRandom : Interactable {
 					}
 					else {
 						m_receiverIndex[j] = fallbackIndex;
-						fallbackIndex++;
+						fallbackIndex = (fallbackIndex + 1) % m_RandomReceiverList.Length;
 					}
 					// maybe this is an index already used in this loop? then try again...
 					int preCheckJ = j;

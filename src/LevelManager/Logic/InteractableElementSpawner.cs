@@ -20,6 +20,12 @@ public class InteractableElementSpawner : Interactable
 
     void OnEnable()
     {
+        // instances are made once, enabling again keeps them
+        if (m_instances != null)
+        {
+            return;
+        }
+
         m_instances = new GameObject[m_maxElements];
         m_instanceDeathTime = new float[m_maxElements];
         for (int i = 0; i < m_maxElements; i++)

@@ -137,7 +137,7 @@ public class InteractableSoundPlayer : Interactable {
 	private float GetVolume() {
 		if (m_3DSound) {
 			if (m_camTransform == null) {
-				m_camTransform = Camera.main.transform;
+				m_camTransform = Camera.main != null ? Camera.main.transform : null;
 				if (m_camTransform == null) {
 					// eventually camera has been destroyed
 					return (m_maxVolume * SoundManager.GlobalAudioVolume);

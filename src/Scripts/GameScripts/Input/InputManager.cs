@@ -469,7 +469,7 @@ public class InputManager : MonoBehaviour
 		else if(state == 2)
 		{
 			// VisualClickFeedback
-			if(finger.m_state != ClickState.drag && !GameManager.GetInstance.GetCurrentStage.TestForGUI(finger.m_positionX, finger.m_positionY))
+			if(finger.m_state != ClickState.drag && (GameManager.GetInstance.GetCurrentStage == null || !GameManager.GetInstance.GetCurrentStage.TestForGUI(finger.m_positionX, finger.m_positionY)))
 			{
 				VisualClickFeedback.Clicked(finger.m_positionX, finger.m_positionY);
 			}
@@ -602,16 +602,16 @@ public class InputManager : MonoBehaviour
                     if(finger[i].m_interactorLink != null)
                     {
                         bool inputHandled = false;
-                        if(m_fingers[i].m_interactorLink != null)
+                        if(finger[i].m_interactorLink != null)
                         {
-                            inputHandled = m_fingers[i].m_interactorLink.InputDrag(m_fingers[i].m_movementX, m_fingers[i].m_movementY);
+                            inputHandled = finger[i].m_interactorLink.InputDrag(finger[i].m_movementX, finger[i].m_movementY);
                         }
 
                         if(inputHandled == false)
                         {
                             if(m_cameraScroll)
                             {
-                                m_cameraScroll.InputDrag(m_fingers[i].m_movementX, m_fingers[i].m_movementY);
+                                m_cameraScroll.InputDrag(finger[i].m_movementX, finger[i].m_movementY);
                             }
                         }
 						

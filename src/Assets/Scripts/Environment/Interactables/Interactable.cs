@@ -148,8 +148,8 @@ public abstract class Interactable: InteractionBase
 
 	public virtual void InteractableUpdate(int traceDepth)
 	{
-		// Call all registered updators
-		for(int i = 0; i < m_updateReceiver.Length; i++)
+		// Call all registered updators (up to the maximum trace depth)
+		for(int i = 0; i < m_updateReceiver.Length && traceDepth < c_maxTraceDepth; i++)
 		{
 			if(m_enableDebugLog)
 			{
