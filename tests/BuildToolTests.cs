@@ -119,9 +119,12 @@ public class BuildToolTests : GameTest {
     }
 
     // UpdateBounds: an element's bounds come from its renderers, else its mesh collider, grown by its iTween paths and
-    // the sprite managers of its sprites; sprite managers themselves and elements without a bounds flag do not count.
+    // the sprite managers of its sprites; sprite managers themselves, particle renderers and elements without a bounds
+    // flag do not count.
     [Theory]
     [InlineData("renderer", 3f, 1f, 5f, 3f)]
+    [InlineData("particles", 3f, 1f, 7f, 5f)]
+    [InlineData("noMesh", 3f, 1f, 5f, 3f)]
     [InlineData("meshCollider", 3f, 1f, 5f, 3f)]
     [InlineData("path", -2f, 0f, 6f, 4f)]
     [InlineData("sprites", 0f, -0.5f, 15f, 2.5f)]
@@ -151,6 +154,13 @@ public class BuildToolTests : GameTest {
             }
             else {
                 Quad(e, "Quad", new Vector3(4f, 2f, 20f), new Vector3(2f, 2f, 1f));
+                if (kind == "particles") {   // a second quad counts, the sparks' renderer does not
+                    Quad(e, "Quad2", new Vector3(6f, 4f, 20f), new Vector3(2f, 2f, 1f));
+                    Scenes.Add<ParticleSystem>(Quad(e, "Sparks", new Vector3(20f, 20f, 20f), Vector3.one));
+                }
+                else if (kind == "noMesh") {
+                    Scenes.Add<MeshCollider>(Scenes.Obj("Hit", e));   // its mesh unassigned: reported and skipped
+                }
             }
         });
         GameObject element = Find(scene, kind);
@@ -169,6 +179,7 @@ public class BuildToolTests : GameTest {
         group.m_assetElementIncludeInBounds.TryGetValue(element, out included);
         Assert.Equal(kind != "FlagsSpriteManager" && kind != "noFlag", included);
         Assert.Equal(kind == "noFlag", Logged("Possible problem: m_assetElementIncludeInBounds does not contain"));
+        Assert.Equal(kind == "noMesh", Logged("MeshCollider.sharedMesh is null"));
     }
 
     // GetInstance makes the asset data once, with a hidden AssetDataLink that finds it again; StageGroup is the stage

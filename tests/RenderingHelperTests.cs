@@ -69,16 +69,16 @@ public class RenderingHelperTests : GameTest {
             Scenes.Add<SetRenderQueue>(r[3].gameObject, s => { s.m_renderQueue = SetRenderQueue.Queue.Layer1InteractorB; s.m_isGUI = true; });
         });
         Run(0.1f);
-        // r0's second component matched r0's entry (one suffix); r1 got its own instance (renderer.material)
-        Assert.Matches(new Regex(@"^Leaf \(Instance\)_RQ\d{5}$"), r[0].sharedMaterial.name);
-        Assert.NotSame(r[0].sharedMaterial, r[1].sharedMaterial);
-        Assert.Equal(new int[] { 2890, 2890, 1870, 3990, 3000 }, new int[] { r[0].sharedMaterial.renderQueue, r[1].sharedMaterial.renderQueue,
-            r[2].sharedMaterial.renderQueue, r[3].sharedMaterial.renderQueue, leaf.renderQueue });
+        // r0's second component and r1 matched r0's entry: the one shared material (one suffix)
+        Assert.Matches(new Regex(@"^Leaf_RQ\d{5}$"), r[0].sharedMaterial.name);
+        Assert.True(r[0].sharedMaterial == leaf && r[1].sharedMaterial == leaf);
+        Assert.Equal(new int[] { 2890, 2890, 1870, 3990 }, new int[] { r[0].sharedMaterial.renderQueue, r[1].sharedMaterial.renderQueue,
+            r[2].sharedMaterial.renderQueue, r[3].sharedMaterial.renderQueue });
         Assert.Equal(HideFlags.HideAndDontSave, r[2].sharedMaterial.hideFlags);
         SetRenderQueue.ClearMaterials();   // as StageLoader does on unloading a stage: nothing matches any more
         Scenes.Add<SetRenderQueue>(r[0].gameObject, s => s.m_renderQueue = SetRenderQueue.Queue.Layer2);
         Run(0.1f);
-        Assert.Matches(new Regex(@"^Leaf \(Instance\)_RQ\d{5}_RQ\d{5}$"), r[0].sharedMaterial.name);
+        Assert.Matches(new Regex(@"^Leaf_RQ\d{5}_RQ\d{5}$"), r[0].sharedMaterial.name);
     }
 
     [Fact]
@@ -100,6 +100,12 @@ public class RenderingHelperTests : GameTest {
         cam.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         Run(0.1f);
         Assert.Equal(new int[] { 0, 1, 2, 3, 4, 5 }, mesh.triangles);
+        // turned a quarter about y, the far one (z = 5) lies at x = 8, for a camera at x = -10 looking along +x
+        GameObject.Find("Leaves").transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        cam.transform.position = new Vector3(-10f, 0f, 0f);
+        cam.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        Run(0.1f);
+        Assert.Equal(new int[] { 3, 4, 5, 0, 1, 2 }, mesh.triangles);
     }
 
     [Fact]

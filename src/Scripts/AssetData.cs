@@ -251,7 +251,7 @@ public class AssetData : MonoBehaviour
 			if(bounds.extents.sqrMagnitude == 0f)
 			{
 				MeshCollider collider = (MeshCollider)gameObject.GetComponentInChildren(typeof(MeshCollider));
-				if( collider != null )
+				if( collider != null && collider.sharedMesh != null )
 				{
 					bounds = new Bounds(collider.transform.TransformPoint(
 					collider.sharedMesh.bounds.min.x, collider.sharedMesh.bounds.min.y, collider.sharedMesh.bounds.min.z
@@ -270,7 +270,7 @@ public class AssetData : MonoBehaviour
 			
 			foreach(Renderer r in renderers)
 			{
-                ParticleSystem ps = gameObject.GetComponentInChildren<ParticleSystem>();
+                ParticleSystem ps = r.GetComponent<ParticleSystem>();
                 
                 if (ps == null)
                 {
@@ -290,6 +290,7 @@ public class AssetData : MonoBehaviour
 				if(col.sharedMesh == null)
 				{
 					Debug.Log("MeshCollider.sharedMesh is null on " + gameObject.name, gameObject);
+					continue;
 				}
 				bounds.Encapsulate(col.transform.TransformPoint(
 					col.sharedMesh.bounds.min.x, col.sharedMesh.bounds.min.y, col.sharedMesh.bounds.min.z

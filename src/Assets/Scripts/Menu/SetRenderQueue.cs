@@ -64,7 +64,7 @@ public class SetRenderQueue : MonoBehaviour
 
 	void Start()
 	{
-		if(renderer != null && renderer.material != null)
+		if(renderer != null && renderer.sharedMaterial != null)
 		{
 			m = renderer.sharedMaterial;
 

@@ -59,7 +59,7 @@ public class MeshDepthSort : MonoBehaviour
 		m_vertexPos = m_mesh.vertices;
 		
 		//calculate the MVC Matrix
-		Matrix4x4 mvc = transform.localToWorldMatrix * m_viewPosition.worldToCameraMatrix ;
+		Matrix4x4 mvc = m_viewPosition.worldToCameraMatrix * transform.localToWorldMatrix;
 		
 		//transform the points to View space
 		for(int i =0; i <m_vertexPos.Length; ++i)
