@@ -35,6 +35,18 @@ public class WebToolTextureLoader : MonoBehaviour
         StartCoroutine(WaitForTextureLoad(i));
     }
 
+    private void OnDestroy()
+    {
+        for (int i = 0; i < m_webTextures.Length; i++)
+        {
+            if (m_webTextures[i].m_material != null)
+            {
+                Destroy(m_webTextures[i].m_material.renderer.material.mainTexture);
+            }
+            m_webTextures[i].m_www.Dispose();
+        }
+    }
+
     private IEnumerator WaitForTextureLoad(int i)
     {
         Debug.Log("Start loading " + i);

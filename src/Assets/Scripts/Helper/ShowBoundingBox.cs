@@ -9,10 +9,15 @@ public class ShowBoundingBox : MonoBehaviour {
             myMesh = mesh.sharedMesh;
         }
 
-        myMesh.RecalculateBounds();
+        if( myMesh != null) {
+            myMesh.RecalculateBounds();
+        }
     }
     // Update is called once per frame
     void Update () {
+        if( myMesh == null) {
+            return;
+        }
         Vector3 topright = myMesh.bounds.center+myMesh.bounds.extents;
         Vector3 bottomleft = myMesh.bounds.center-myMesh.bounds.extents;
         topright = transform.TransformPoint(topright);

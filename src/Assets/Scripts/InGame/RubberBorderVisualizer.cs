@@ -162,6 +162,9 @@ public class RubberBorderVisualizer : MonoBehaviour
 			extendBottom = Mathf.Min( 1f, extendBottom - ( m_dragDistY * s_dragScale ) );
 		
 		extendLeft *= extendLeft;
+		extendRight *= extendRight;
+		extendTop *= extendTop;
+		extendBottom *= extendBottom;
 		
 		if( m_extendLastLeft != extendLeft )
 		{

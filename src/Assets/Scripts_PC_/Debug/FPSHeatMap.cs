@@ -85,9 +85,9 @@ public class FPSHeatMap : MonoBehaviour
                 // debug draw
                 Vector3 offset = new Vector3(-10, -4, 20); // editor only
                 Debug.DrawLine(offset + new Vector3( 0,  0), offset + new Vector3(20,   0), Color.red);
-                Debug.DrawLine(offset + new Vector3( 0,  0), offset + new Vector3(20,   8), Color.red);
-                Debug.DrawLine(offset + new Vector3( 0,  0), offset + new Vector3( 0,   0), Color.red);
-                Debug.DrawLine(offset + new Vector3( 0,  0), offset + new Vector3( 0,   0), Color.red);
+                Debug.DrawLine(offset + new Vector3(20,  0), offset + new Vector3(20,   8), Color.red);
+                Debug.DrawLine(offset + new Vector3(20,  8), offset + new Vector3( 0,   8), Color.red);
+                Debug.DrawLine(offset + new Vector3( 0,  8), offset + new Vector3( 0,   0), Color.red);
             }
         }
 	}
@@ -113,7 +113,7 @@ public class FPSHeatMap : MonoBehaviour
             { 
                 // Black to Red heatmap gradient
                 float lerp = m_heatmapData[e + f*result.width].val;
-                lerp = (lerp - minVal) / (maxVal - minVal); // data remap
+                lerp = maxVal > minVal ? (lerp - minVal) / (maxVal - minVal) : 0f; // data remap
                 Color col = GetGradientColor(lerp, m_heatmapData[e+f*result.width].cnt);
                 result.SetPixel(e, f, col);
             }

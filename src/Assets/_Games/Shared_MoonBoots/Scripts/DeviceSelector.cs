@@ -279,7 +279,8 @@ public class DeviceSelector : MonoBehaviour
 		}
 		else
 		{
-			Shader.DisableKeyword("PREFER_HALF_PRECISION");	//not all shaders contain this keyword
+			Shader.DisableKeyword("PREFER_FIXED_PRECISION");
+			Shader.EnableKeyword("PREFER_HALF_PRECISION");	//not all shaders contain this keyword
 		}
 		
 		if (directAlpha)

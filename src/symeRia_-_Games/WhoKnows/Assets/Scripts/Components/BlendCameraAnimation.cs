@@ -32,7 +32,7 @@ public class BlendCameraAnimation : MonoBehaviour
 	{
 		if(m_iTweenCATransform == null)
 			m_iTweenCATransform = iTweenCameraAnimator.GetInstance.transform;
-		if (m_camTransform == null)
+		if (m_camTransform == null && Camera.main != null)
 			m_camTransform = Camera.main.transform;
 		
 		if (m_zeroBlendOffset)
@@ -75,7 +75,8 @@ public class BlendCameraAnimation : MonoBehaviour
 
 		m_zeroBlendOffset = true;
 
-		StartCoroutine(BlendToPath());
+		StopCoroutine("BlendToPath");
+		StartCoroutine("BlendToPath");
 	}
 
 	public void SetPath()

@@ -18,7 +18,7 @@ public class CameraScrolling : MonoBehaviour
 	public float m_limitNegX                        = -10.0f;
 	
 	public float m_limitPosY                        = 4.0f;
-	public float m_limitNegY                        = 4.0f;
+	public float m_limitNegY                        = -4.0f;
 	
 	public float m_maxLimitExtendX                  = 9.5f;
 	public float m_maxLimitExtendY                  = 6.4f;
