@@ -10,6 +10,8 @@ using PathMode = InteractablePathAnimator.PlaybackMode;
 using SpriteMode = InteractableSpriteAnimator.PlaybackMode;
 using SoundMode = InteractableSoundPlayer.PlaybackMode;
 using TexType = InteractableTextureAnimator.PlaybackType;
+using TexMode = InteractableTextureAnimator.PlaybackMode;
+using RotMode = InteractableSpriteRotation.PlaybackMode;
 
 // A receiver that notes each call ("play 3 d1@0.50": kind, parameter, trace depth, time) and passes it on as an Interactable does.
 public class Probe : Interactable {
@@ -203,13 +205,15 @@ public class InteractableTests : GameTest {
     }
 
     // A 6-frame clip at 10 fps runs at 9.22 frames a second (the 0.922 factor): the frame shown, per mode and time; a
-    // clip index past the clips plays it mirrored (CCW winding); m_hideWhenInactive shows the sprite only while it plays.
+    // clip index past the clips plays it mirrored (CCW winding); m_hideWhenInactive shows the sprite only while it plays;
+    // ping-pong runs back from the last frame and on again from the first.
     [Theory]
     [InlineData(SpriteMode.onceStopAtEnd, 0, false, 0.3f, 2, false)]
     [InlineData(SpriteMode.onceStopAtEnd, 1, true, 0.3f, 2, false)]
     [InlineData(SpriteMode.onceStopAtEnd, 1, true, 1f, 5, true)]
     [InlineData(SpriteMode.onceRewind, 0, false, 1f, 0, true)]
-    [InlineData(SpriteMode.loop, 0, true, 1f, 2, false)]
+    [InlineData(SpriteMode.loop, 0, true, 1f, 3, false)]
+    [InlineData(SpriteMode.pingPong, 0, false, 1.25f, 1, false)]
     public void SpriteAnimatorShowsTheFramePerMode(SpriteMode mode, int clip, bool hide, float t, int frame, bool ready) {
         Ia.Scene();
         InteractableSpriteAnimator anim = SpriteAnimator(mode, hide);
@@ -246,18 +250,44 @@ public class InteractableTests : GameTest {
         Assert.Equal(0f, rot.transform.eulerAngles.z, 2);
     }
 
+    // Without a sprite the rotation still turns; looped it starts over after its last step, ping-pong turns back; a clip
+    // index past its clips is refused.
+    [Theory]
+    [InlineData(RotMode.loop, "0 30 60 0 30 60")]
+    [InlineData(RotMode.pingPong, "0 30 60 30 0 30")]
+    public void SpriteRotationLoopsOrTurnsBack(RotMode mode, string steps) {
+        Ia.Scene();
+        InteractableSpriteRotation rot = Ia.New<InteractableSpriteRotation>("Vane", r => {
+            r.m_playbackMode = mode;
+            r.m_hideWhenInactive = r.m_playOnStart = true;
+            r.m_clipTitle = new string[] { "turn" };
+            r.m_frameClips = new InteractableSpriteRotation.frameArray[] { new InteractableSpriteRotation.frameArray { rotation = new float[] { 0f, 30f, 60f } } };
+        });
+        Ia.Go();
+        List<string> seen = new List<string>();
+        for (int i = 0; i < 6; i++, rot.InteractableUpdate(1)) {
+            seen.Add(rot.transform.eulerAngles.z.ToString("0", CultureInfo.InvariantCulture));
+        }
+        Assert.Equal(steps, string.Join(" ", seen));
+        rot.InteractablePlay(1, 0);
+        Assert.True(Logged("Cannot play animation subclip 1"));
+        rot.InteractableStop(0);
+    }
+
     // UV offsets on a 2x2 sheet (scale 0.5): linear frames at 10 fps (rows first, or columns first when vertical), or
-    // nonlinear frames 3, 1, 2 shown 0.2 s, 0.5 s, 0.1 s.
+    // nonlinear frames 3, 1, 2 shown 0.2 s, 0.5 s, 0.1 s (ping-pong: back to 1 after 3 again).
     [Theory]
     [InlineData(TexType.linear, true, 0.15f, 0.0f, 0.0f)]
     [InlineData(TexType.linear, false, 0.15f, 0.5f, 0.5f)]
     [InlineData(TexType.nonlinear, false, 0.1f, 0.5f, 0.0f)]
     [InlineData(TexType.nonlinear, false, 0.3f, 0.5f, 0.5f)]
-    public void TextureAnimatorSetsUVOffsets(TexType type, bool vertical, float t, float u, float v) {
+    [InlineData(TexType.nonlinear, false, 1.75f, 0.5f, 0.5f, TexMode.pingPong)]
+    public void TextureAnimatorSetsUVOffsets(TexType type, bool vertical, float t, float u, float v, TexMode mode = TexMode.once) {
         Ia.Scene();
         InteractableTextureAnimator anim = Ia.New<InteractableTextureAnimator>("Flag", a => {
             Scenes.Quad(a.gameObject, "Flag");
             a.m_playbackType = type;
+            a.m_playbackMode = mode;
             a.m_verticalPlayback = vertical;
             a.m_rows = a.m_columns = 2;
             a.m_fps = 10f;

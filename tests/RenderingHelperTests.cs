@@ -27,30 +27,35 @@ public class RenderingHelperTests : GameTest {
 
     [Fact]
     public void LoadIconSitsInTheCameraCornerAndSpins() {
-        GameObject icon = null;
-        Transform a = null, b = null;
+        GameObject icon = null, lone = null;
+        Transform a = null, b = null, c = null;
         TestLevel.Load(() => {
             TestLevel.MainCamera(Vector3.zero);
             icon = Scenes.Obj("LoadIcon", null);
             a = Scenes.Quad(Scenes.Obj("RingA", icon), "RingA").transform;
             b = Scenes.Quad(Scenes.Obj("RingB", a.gameObject), "RingB").transform;
             Scenes.Add<LoadIcon>(icon, l => { l.m_rotateTargetA = a; l.m_rotateTargetB = b; l.m_rotationPerSecond = 90f; });
+            lone = Scenes.Obj("LoneIcon", null);   // the second target is optional
+            c = Scenes.Quad(Scenes.Obj("RingC", lone), "RingC").transform;
+            Scenes.Add<LoadIcon>(lone, l => { l.m_rotateTargetA = c; l.m_rotationPerSecond = 90f; });
         });
         Run(0.1f);
-        Assert.False(a.renderer.enabled);
+        Assert.False(a.renderer.enabled || c.renderer.enabled);
         icon.SendMessage("EnableIcon");   // as StageLoader does
+        lone.SendMessage("EnableIcon");
         // tablet: 1/6 of the view, as far from the right edge as from the bottom one, just behind the near plane
         Near(new Vector3(0.2371f, -0.1601f, 0.4f), icon.transform.position, 1e-3f);
         Assert.Equal(0.0610f, icon.transform.localScale.x, 3);
         Assert.True(icon.transform.parent == null && a.renderer.enabled && b.renderer.enabled);
-        Run(1f);   // 30 frames of 1.503 degrees, B against A
-        Assert.Equal(45.09f, a.eulerAngles.y, 1);
+        Run(1f);   // 90 degrees a second, B against A
+        Assert.Equal(90f, a.eulerAngles.y, 1);
+        Assert.True(c.renderer.enabled && Mathf.Abs(c.eulerAngles.y - 90f) < 0.1f);
         Assert.Equal(0f, Mathf.DeltaAngle(0f, b.eulerAngles.y), 1);
         icon.SendMessage("DisableIcon");
         Run(1f);
         Assert.False(a.renderer.enabled || b.renderer.enabled);
-        Assert.Equal(45.09f, a.eulerAngles.y, 1);
-        Assert.Equal(-45.09f, Mathf.DeltaAngle(0f, b.eulerAngles.y), 1);
+        Assert.Equal(90f, a.eulerAngles.y, 1);
+        Assert.Equal(-90f, Mathf.DeltaAngle(0f, b.eulerAngles.y), 1);
     }
 
     [Fact]
@@ -175,6 +180,8 @@ public class RenderingHelperTests : GameTest {
         Assert.True(r.sharedMaterial.color.a == 0f && !r.enabled);
         tr.SetProgress(0.25f, true);   // the reversed enter animation
         Assert.Equal(0.75f, tr.animation["Enter"].normalizedTime, 4);
+        tr.SetProgress(0.25f, false);  // the leave animation
+        Assert.Equal(0.25f, tr.animation["Leave"].normalizedTime, 4);
     }
 
     [Fact]

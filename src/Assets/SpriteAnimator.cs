@@ -72,7 +72,7 @@ public class InteractableSpriteAnimator : Interactable
 				mirror = true;
 			}
 			
-			if(m_sprite.textureAnimations.Length >= index)
+			if(m_sprite.textureAnimations.Length > index)
 			if(m_sprite.textureAnimations[index] != null)
 				return m_sprite.textureAnimations[index].name + ((mirror)?"_Mirror":string.Empty);
 		}
@@ -188,7 +188,7 @@ public class InteractableSpriteAnimator : Interactable
 		else
 			m_curClipMirror = false;;
 		
-		if(animClip < 0 || animClip > (m_ClipInfos.Length*2))
+		if(animClip < 0 || animClip >= m_ClipInfos.Length)
 		{
 			Debug.LogWarning("Cannot play animation subclip " + animClip + ", because not enough clips available", this);
 			return;
@@ -269,6 +269,7 @@ public class InteractableSpriteAnimator : Interactable
 	{
 		m_frameClipFrame = -1;
 		m_currentFrame = m_frameClipFrame;
+		m_playDirection = 1;
 		int frameCount = m_ClipInfos[m_curClip].frameCnt;
         float tempTIME = Time.time;
         float tempRTIME = Time.realtimeSinceStartup;
@@ -318,15 +319,18 @@ public class InteractableSpriteAnimator : Interactable
                 }
                 else if (m_playbackMode == PlaybackMode.pingPong)
                 {
-                    if (m_frameClipFrame > (frameCount - 1) || m_currentFrame <= 0)
+                    if (m_frameClipFrame > (frameCount - 1))
                     {
                         m_isReady = true;
                         m_playDirection *= -1; /* switches direction (-1 --> 1 | 1 --> -1) */
+                        // count the frames of the way back (or forth) anew from the end reached
+                        m_frameClipFrame -= frameCount - 1;
+                        m_startTime += (frameCount - 1) / (m_ClipInfos[m_curClip].fps*0.922f);
                     }
                 }
                 else
                 {
-                    if (m_frameClipFrame > frameCount)
+                    if (m_frameClipFrame >= frameCount)
                     {
                         m_isReady = true;
                         InteractableReset(0);
@@ -338,7 +342,7 @@ public class InteractableSpriteAnimator : Interactable
 				if(!(m_offScreenPaused && m_playing))
 				{
 					// update current frame
-					m_currentFrame = m_frameClipFrame;
+					m_currentFrame = (m_playDirection > 0)? m_frameClipFrame : frameCount-1-m_frameClipFrame;
 					UpdateSpriteFrame();
 				}
 			}

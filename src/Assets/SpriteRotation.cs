@@ -84,7 +84,7 @@ public class InteractableSpriteRotation : Interactable
 		
 		InteractableReset(0);
 		
-		if(m_hideWhenInactive)
+		if(m_hideWhenInactive && m_sprite != null)
 			m_sprite.Hide(true);
 		
 		if(m_playOnStart)
@@ -103,7 +103,7 @@ public class InteractableSpriteRotation : Interactable
             Debug.Log(Helper.GetDebugFrame() + "InteractablePlay("+animClip+") ("+m_name+")", this);
 		
 		// Error
-		if(animClip < 0 || animClip > m_clipTitle.Length)
+		if(animClip < 0 || animClip >= m_frameClips.Length)
 		{
 			Debug.LogWarning("Cannot play animation subclip " + animClip + ", because not enough clips available", this);
 			return;
@@ -138,7 +138,7 @@ public class InteractableSpriteRotation : Interactable
 		m_playing = false;
 		m_frameClipFrame = 0;
 		
-		if(m_hideWhenInactive)
+		if(m_hideWhenInactive && m_sprite != null)
 			m_sprite.Hide(true);
 
 		m_isReady = true;
@@ -179,6 +179,15 @@ public class InteractableSpriteRotation : Interactable
 			if(m_playbackMode == PlaybackMode.once && m_frameClipFrame >= m_frameClips[m_curClip].rotation.Length)
 			{
 				InteractableStop(0);
+			}
+			else if(m_playbackMode == PlaybackMode.loop && m_frameClipFrame > m_frameClips[m_curClip].rotation.Length)
+			{
+				m_frameClipFrame = 1;
+			}
+			else if(m_playbackMode == PlaybackMode.pingPong && (m_frameClipFrame > m_frameClips[m_curClip].rotation.Length || m_frameClipFrame < 1))
+			{
+				m_playDirection *= -1; /* switches direction (-1 --> 1 | 1 --> -1) */
+				m_frameClipFrame += 2*m_playDirection;
 			}
 			
 			m_currentRotation = m_frameClips[m_curClip].rotation[Mathf.Max(0,m_frameClipFrame-1)];

@@ -60,6 +60,7 @@ public class InteractableTextureAnimator : Interactable
 		{
 			Debug.LogWarning("Disabling TextureAnimator, no renderer found!");
 			enabled = false;
+			return;
 		}
 		
 		if(m_clipTitle.Length == 0 && m_playbackType == PlaybackType.linear)
@@ -129,7 +130,7 @@ public class InteractableTextureAnimator : Interactable
 		if(m_isReady == true)
 		{
 			// Error
-			if(animClip < 0 || animClip > m_clipTitle.Length)
+			if(animClip < 0 || animClip >= ((m_playbackType == PlaybackType.linear)? m_clipTitle.Length : m_frameClips.Length))
 			{
 				Debug.LogWarning("Cannot play animation subclip " + animClip + ", because not enough clips available", this);
 				return;
@@ -140,6 +141,7 @@ public class InteractableTextureAnimator : Interactable
 			
 			// use this animation
 			m_curClip = animClip;
+			m_playDirection = 1;
 			
 			StopAllCoroutines();
 			m_playing = true;
@@ -260,7 +262,7 @@ public class InteractableTextureAnimator : Interactable
 			}
 			else if(m_playbackMode == PlaybackMode.pingPong)
 			{
-				if(m_frameClipFrame >= (frameCount-1) || m_currentFrame <= 0)
+				if(m_frameClipFrame >= (frameCount-1) || m_frameClipFrame <= 0)
 				{
 					m_playDirection *= -1; /* switches direction (-1 --> 1 | 1 --> -1) */
 				}

@@ -29,7 +29,8 @@ public class SimpleAnimations : MonoBehaviour {
 			animTime += Time.deltaTime;
 		}
 		
-		t.localScale = Vector3.one*c.Evaluate(1);
+		if(t != null)
+			t.localScale = Vector3.one*c.Evaluate(1);
 		
 		yield break;
 

@@ -120,7 +120,7 @@ public class Transition : MonoBehaviour
 	{
 		bool reverse = enter ? m_reverseEnterAnimation : m_reverseLeaveAnimation;
 		progress = Mathf.Clamp01(progress);
-		animation[animation.clip.name].normalizedTime = reverse ? 1-progress : progress;
+		(enter ? m_enterAnimState : m_leaveAnimState).normalizedTime = reverse ? 1-progress : progress;
 		animation.Sample();
 	}
 	
@@ -205,7 +205,7 @@ public class Transition : MonoBehaviour
 		
 		for(int i=0; i<renderers.Length; i++)
 		{
-			materials[i] = ((Renderer)renderers[i]).sharedMaterial;
+			materials[i] = ((Renderer)renderers[i]).material;
 			if(materials[i] != null)
 				materials[i].SetColor("_Color", new Color(1,1,1,alpha));
 		}

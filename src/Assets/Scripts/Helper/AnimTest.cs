@@ -62,7 +62,7 @@ public class AnimTest : MonoBehaviour {
         m_enterAnimState.enabled = false;
         m_leaveAnimState.enabled = true;
         m_leaveAnimState.normalizedTime = m_reverseLeaveAnimation ? 1f : 0f;
-        m_enterAnimState.speed = m_reverseLeaveAnimation ? -1f : 1f;
+        m_leaveAnimState.speed = m_reverseLeaveAnimation ? -1f : 1f;
 
         animation.Sample();
     }

@@ -32,7 +32,8 @@ public class LoadIcon : MonoBehaviour
 		
 		// Initialization
 		m_tAOrigRotation = m_rotateTargetA.transform.rotation;
-		m_tBOrigRotation = m_rotateTargetB.transform.rotation;
+		if (m_rotateTargetB != null)
+			m_tBOrigRotation = m_rotateTargetB.transform.rotation;
 
 		m_allRenderer = GetComponentsInChildren<Renderer>();
 	}
@@ -72,7 +73,8 @@ public class LoadIcon : MonoBehaviour
 		
 		m_enabled = true;
 		m_rotateTargetA.transform.rotation = m_tAOrigRotation;
-		m_rotateTargetB.transform.rotation = m_tBOrigRotation;
+		if (m_rotateTargetB != null)
+			m_rotateTargetB.transform.rotation = m_tBOrigRotation;
 		
 		for (int i = 0; i < m_allRenderer.Length; i++)
 		{
@@ -98,10 +100,11 @@ public class LoadIcon : MonoBehaviour
 		// Rotate target A around Y axis (local!) as defined per seconds
 		if (m_enabled)
 		{
-			m_rotateTargetA.Rotate(0.0f, m_rotationPerSecond * 0.0167f, 0.0f, Space.Self);
+			m_rotateTargetA.Rotate(0.0f, m_rotationPerSecond * Time.deltaTime, 0.0f, Space.Self);
 		}
 		
 		// Rotate target B around Y axis (opposite of A) if defined
-		m_rotateTargetB.Rotate(0.0f, -m_rotationPerSecond * 0.0167f, 0.0f, Space.Self);
+		if (m_rotateTargetB != null)
+			m_rotateTargetB.Rotate(0.0f, -m_rotationPerSecond * Time.deltaTime, 0.0f, Space.Self);
 	}
 }
