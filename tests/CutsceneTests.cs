@@ -60,4 +60,36 @@ public class CutsceneTests : GameTest {
         Assert.True(InputManager.GetInstance().m_inputEnabled);
         Assert.False(Camera.main.GetComponent<CameraScrolling>().enabled);     // the receiver's screen is locked
     }
+
+    // A bubble element without a target shows nothing (no bubble made yet) and the cutscene goes on; a target scaled 2
+    // keeps the bubble's size on the second run; with no callback the input still comes back at the end.
+    [Fact]
+    public void UntargetedBubbleIsSkippedScaledOneKeepsItsSizeInputBackWithoutCallback() {
+        SetTutorials(true);
+        Boot("--platform", "Android", c_enterStage, "23.0 click 640 400", "25.0 click 640 400");
+        RunTo(21.5f);
+        Transform anchor = Scenes.Obj("BubbleAnchor", null).transform;
+        anchor.position = new Vector3(0f, 3f, 19f);
+        anchor.localScale = new Vector3(2f, 2f, 2f);
+        GameObject go = Scenes.Obj("Intro", null);
+        CutsceneReceiverProbe probe = Scenes.Add<CutsceneReceiverProbe>(go);
+        Cutscene cutscene = Scenes.Add<Cutscene>(go, c => {
+            c.m_elements.Add(Scenes.SpeechBubble(go, "speech_01", null));
+            c.m_elements.Add(Scenes.SpeechBubble(go, "speech_02", anchor));
+        });
+        cutscene.Initialize(probe, "");
+        cutscene.StartCutscene();
+        RunTo(22.9f, true);
+        Transform bubble = GameObject.Find("MiniGameSpeechBubble(Clone)").transform;
+        Vector3 size = bubble.lossyScale;
+        RunTo(24f, true);
+        Assert.False(Logged("NullReferenceException"));
+        Assert.Single(probe.m_calls);
+        Assert.True(InputManager.GetInstance().m_inputEnabled);
+
+        cutscene.StartCutscene();                                             // the first element shows the bubble now
+        RunTo(25.9f, true);
+        Assert.Equal(LocaStringProvider.GetLocalizedString("speech_02"), bubble.GetComponentInChildren<TextMesh>().text);
+        Near(size, bubble.lossyScale);
+    }
 }

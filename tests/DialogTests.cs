@@ -112,6 +112,7 @@ public class DialogTests : OverlayTest {
         Assert.False(screen.gameObject.activeSelf);
         Near(closeAway, close.localPosition.x);
 
+        dlc.m_Stage = null;                                                   // its Start ran before the stage registered
         Do("click BookmarkArrowButton", 1.5f);
         Do("click DLCButton", 2.5f);
         Assert.False(InputManager.GetInstance().m_inputEnabled);

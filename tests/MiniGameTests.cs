@@ -86,8 +86,9 @@ public class MiniGameTests : GameTest {
     }
 
     // The sequence 0, 2, 1 in two steps (0 2, then 1) on three bells; the test adds the game to the stage and its bundle
-    // file to a copy of the StreamingAssets.
-    static GameObject SequenceBundle() {
+    // file to a copy of the StreamingAssets. Bare: no win cutscene, no triggers on the bells, the game picks its sequence
+    // (this one second).
+    static GameObject SequenceBundle(bool bare) {
         return Player.Prefab("MiniGame_Sequence", root => {
             root.transform.position = new Vector3(0f, 0f, 19.5f);
             InteractableCounter wrong = Scenes.Add<InteractableCounter>(Scenes.Obj("Wrong", root));
@@ -96,6 +97,9 @@ public class MiniGameTests : GameTest {
             for (int i = 0; i < 3; i++) {
                 bells[i] = Scenes.MiniGameObject(root, "Bell" + i, new Vector3(-4f + 4f * i, 3f, 0f), c_seqID, i);
                 bells[i].m_allowMultiTrigger = true;
+                if (bare) {
+                    continue;
+                }
                 bells[i].m_externTrigger = Scenes.Add<InteractableSoundPlayer>(Scenes.Obj("Note", bells[i].gameObject), s => s.m_audioClip = Scenes.Clip("bell", 0.4f));
                 bells[i].m_auxiliaryTriggerPositive = right;
                 bells[i].m_auxiliaryTriggerNegative = wrong;
@@ -107,14 +111,15 @@ public class MiniGameTests : GameTest {
                 g.m_sequenceObjects = bells;
                 g.m_iconPositions = new Vector3[] { new Vector3(3f, -2f, 19.4f) };
                 g.m_cutsceneIntermediate = between;
-                g.m_cutsceneWin = win;
+                g.m_cutsceneWin = bare ? null : win;
+                g.m_externalTriggeredSeletection = !bare;
                 g.m_failSound = Scenes.Clip("fail", 0.5f);
                 SequenceGame.Sequence s = new SequenceGame.Sequence();
                 Scenes.Serialized(s, 0);
                 s.m_sequenceIndices = s.m_sequencePlaybackIndices = new int[] { 0, 2, 1 };
                 s.m_sequenceLength = s.m_sequencePlaybackLength = new float[] { 0.4f, 0.4f, 0.4f };
                 s.m_increaseSteps = new int[] { 2, 1 };
-                g.m_sequences = new SequenceGame.Sequence[] { s };
+                g.m_sequences = bare ? new SequenceGame.Sequence[] { new SequenceGame.Sequence(), s } : new SequenceGame.Sequence[] { s };
             });
             game.m_cutsceneIntro = root.GetComponent<Cutscene>();
             game.m_gui = root.GetComponent<SequenceGUI>();
@@ -123,10 +128,10 @@ public class MiniGameTests : GameTest {
         });
     }
 
-    [Fact]
-    public void SequenceGameThroughAFailureToCompletion() {
+    // Enters the stage with the sequence game and starts it from its launch icon: 23.2 s, its first step played back.
+    SequenceGame StartSequenceGame(bool bare) {
         string assets = Path.Combine(m_dataFolder, "StreamingAssets", "assetbundles");
-        EnterStage(stage => Scenes.AddMiniGame(stage, c_seqID, "Burghof_MiniGame_Sequence", SequenceBundle(), new Vector3(3f, -2f, 19.4f)));
+        EnterStage(stage => Scenes.AddMiniGame(stage, c_seqID, "Burghof_MiniGame_Sequence", SequenceBundle(bare), new Vector3(3f, -2f, 19.4f)));
         Directory.CreateDirectory(assets);
         foreach (string f in Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "assetbundles"))) {
             File.Copy(f, Path.Combine(assets, Path.GetFileName(f)));
@@ -136,7 +141,12 @@ public class MiniGameTests : GameTest {
 
         Click(22f, Camera.main.WorldToScreenPoint(Placeholder(c_seqID).m_iconGO[0].GetComponentInChildren<BoxCollider>().bounds.center));
         RunTo(23.2f);
-        SequenceGame game = Assert.IsType<SequenceGame>(MiniGameManager.CurrentGame);
+        return Assert.IsType<SequenceGame>(MiniGameManager.CurrentGame);
+    }
+
+    [Fact]
+    public void SequenceGameThroughAFailureToCompletion() {
+        SequenceGame game = StartSequenceGame(false);
         GameObject[] defaults = Scenes.Get<GameObject[]>(game, "m_iconsDefault");
         Assert.Equal(new bool[] { true, true, false }, new bool[] { defaults[0].activeSelf, defaults[1].activeSelf, defaults[2].activeSelf });
         Assert.Equal(GameObject.Find("Bell2").transform.position, defaults[1].transform.position);   // played back: 0, 2
@@ -171,6 +181,22 @@ public class MiniGameTests : GameTest {
         Assert.Same(game, MiniGameManager.CurrentGame);
         RunTo(33f);
         Assert.Null(MiniGameManager.CurrentGame);
+    }
+
+    [Fact]
+    public void BareSequenceGameIsPlayedToItsEndAndThenPicksTheNextSequence() {
+        PlayerPrefs.SetInt(c_seqID + "_nextSubgame", 1);                      // the first played before
+        SequenceGame game = StartSequenceGame(true);
+        Assert.NotNull(Scenes.Get<GameObject[]>(game, "m_iconsDefault"));     // initialized
+        Click(24f, "Bell0");
+        Click(24.5f, "Bell2");
+        Click(26f, "Bell1");
+        RunTo(27f);
+        Assert.False(Logged("NullReferenceException"));
+        Assert.Equal(SequenceGame.Sequence.Status.Complete, game.m_sequences[1].CurrentStatus);
+        Assert.Equal(2, PlayerPrefs.GetInt(c_seqID + "_nextSubgame", 0));
+        Assert.Null(MiniGameManager.CurrentGame);
+        Assert.True(InputManager.GetInstance().m_inputEnabled);
     }
 
     [Theory]

@@ -36,7 +36,7 @@ public class TrackingTests : GameTest {
         else {
             Assert.Equal("Device {device=" + SystemInfo.deviceModel + "} #1", events[0]);
             Assert.Equal(!returningPlayer, events.Contains("FirstGameSession #1"));
-            Assert.Contains("GooglePlay Start {Download Retries=9999} #1", events);
+            Assert.DoesNotContain("GooglePlay Start {Download Retries=9999} #1", events);   // no download failed off Android
             Assert.Equal("Interaction {ID=MenuSoundOn} #1", events[events.Count - 1]);
         }
         Assert.True(FlurryAgent.Instance.SessionActive);

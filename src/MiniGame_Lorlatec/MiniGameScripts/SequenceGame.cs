@@ -64,7 +64,7 @@ public class SequenceGame : MiniGame
 		{
 			get
 			{
-				if (m_currentStepGoal == m_increaseSteps[0])
+				if (m_currentStepGoal == m_increaseSteps[0] && m_status != Status.Complete)
 					return 0;
 				else if (m_status != Status.Complete)
 					return 0.5f;
@@ -388,6 +388,7 @@ public class SequenceGame : MiniGame
 		if(m_currentSequence >= m_sequences.Length)
 		{
 			m_currentSequence = 0;
+			m_subGameIndex = 0;
 		}
 		m_maxProgress = m_sequences[m_currentSequence].GetTotalRequiredSteps;
 
@@ -397,7 +398,7 @@ public class SequenceGame : MiniGame
 
 
 		//Cutscenes
-		if(m_cutsceneWin.GetInstanceID() == m_cutsceneIntro.GetInstanceID())
+		if(m_cutsceneWin != null && m_cutsceneIntro != null && m_cutsceneWin.GetInstanceID() == m_cutsceneIntro.GetInstanceID())
 		{
 			Debug.LogWarning("Deactivating INTRO cutscene, because its the same as the Success cutscene... different cutscenes required!");
 			m_cutsceneIntro = null;
@@ -691,6 +692,11 @@ public class SequenceGame : MiniGame
 			while (m_waitForCutscene)
 				yield return null;
 		}
+		else
+		{
+			yield return null;
+			GameComplete();
+		}
 		
 
 		//Minigame.ENDED event triggered
@@ -745,15 +751,18 @@ public class SequenceGame : MiniGame
 						break;
 				}
 
-				m_sequenceObjects[eventIndex].m_externTrigger.Trigger();
+				if (m_sequenceObjects[eventIndex].m_externTrigger != null)
+					m_sequenceObjects[eventIndex].m_externTrigger.Trigger();
 
 				if(m_sequences[m_currentSequence].CurrentStatus == Sequence.Status.Failed || m_sequences[m_currentSequence].CurrentStatus == Sequence.Status.Inactive)
 				{
-					m_sequenceObjects[eventIndex].m_auxiliaryTriggerNegative.Trigger();
+					if (m_sequenceObjects[eventIndex].m_auxiliaryTriggerNegative != null)
+						m_sequenceObjects[eventIndex].m_auxiliaryTriggerNegative.Trigger();
 				}
 				else
 				{
-					m_sequenceObjects[eventIndex].m_auxiliaryTriggerPositive.Trigger();
+					if (m_sequenceObjects[eventIndex].m_auxiliaryTriggerPositive != null)
+						m_sequenceObjects[eventIndex].m_auxiliaryTriggerPositive.Trigger();
 				}
 
 				m_currentProgress = Mathf.RoundToInt(m_sequences[m_currentSequence].GetProgress * m_maxProgress);

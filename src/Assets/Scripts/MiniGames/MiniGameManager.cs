@@ -314,7 +314,7 @@ public class MiniGameManager : MonoBehaviour
         if (FindInstance())
         {
             List<MiniGame> l = new List<MiniGame>(s_instance.m_editorAllMiniGames);
-			l.Remove(null);
+			l.RemoveAll(g => g == null);
 			l.Sort(SortMiniGameList);
             return l;
         }

@@ -24,7 +24,7 @@ public class PreloaderScene : MonoBehaviour {
 	#region private params
 	private ExpansionStatus m_status;
 	private int m_retryCount;
-	private bool m_success;
+	private bool m_success = true;
 	#endregion private params
 
 	/// <summary>
@@ -41,6 +41,7 @@ public class PreloaderScene : MonoBehaviour {
             {
                 // Not on Android device
                 m_status = ExpansionStatus.NO_ANDROID_DEVICE;
+                m_success = true;
 
                 // go directly to loading scene
                 Application.LoadLevel(1);

@@ -56,7 +56,7 @@ public class InteractableMiniGameLauncher : Interactable
         }
 
         m_state = MiniGameManager.Enabled ? VisibilityState.FadeIn : VisibilityState.FadeOut;
-        StartCoroutine(UpdateAnimation());
+        StartCoroutine("UpdateAnimation");
         base.OnAwake();
     }
 
@@ -65,7 +65,7 @@ public class InteractableMiniGameLauncher : Interactable
         m_startPos = transform.position;
         m_startRot = transform.rotation;
 
-        StartCoroutine(IdleAnimation());
+        StartCoroutine("IdleAnimation");
     }
 
     public override void InteractablePlay(int param, int traceDepth)
@@ -117,7 +117,8 @@ public class InteractableMiniGameLauncher : Interactable
         {
             Debug.LogWarning("Unable to disable clickArea, because it's null");
         }
-        StartCoroutine(UpdateAnimation());
+        StopCoroutine("UpdateAnimation");
+        StartCoroutine("UpdateAnimation");
     }
 
     public void ShowAndEnable(bool globalPriority)
@@ -138,8 +139,10 @@ public class InteractableMiniGameLauncher : Interactable
             {
                 m_state = VisibilityState.FadeIn;
             }
-            StartCoroutine(UpdateAnimation());
-            StartCoroutine(IdleAnimation());
+            StopCoroutine("UpdateAnimation");
+            StopCoroutine("IdleAnimation");
+            StartCoroutine("UpdateAnimation");
+            StartCoroutine("IdleAnimation");
 
             if (m_clickableCollider != null)
             {

@@ -73,10 +73,13 @@ public class Cutscene : MonoBehaviour
             yield return new WaitForSeconds(length);
         }
 
-        if (m_receiver != null && !string.IsNullOrEmpty(m_callback))
+        if (m_receiver != null)
         {
             InputManager.GetInstance().EnableInput(false, !m_receiver.GameHasLockedScreen());
-            m_receiver.SendMessage(m_callback);
+            if (!string.IsNullOrEmpty(m_callback))
+            {
+                m_receiver.SendMessage(m_callback);
+            }
         }
     }
 }

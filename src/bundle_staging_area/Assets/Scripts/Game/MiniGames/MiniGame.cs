@@ -78,7 +78,10 @@ public abstract class MiniGame : MonoBehaviour
     public void EndGame()
     {
         StopAllCoroutines();
-        m_cutsceneWin.StopAllCoroutines();
+        if (m_cutsceneWin != null)
+        {
+            m_cutsceneWin.StopAllCoroutines();
+        }
         if (m_cutsceneIntro != null)
         {
             m_cutsceneIntro.StopAllCoroutines();
@@ -132,7 +135,7 @@ public abstract class MiniGame : MonoBehaviour
 
     private void StoreNextLaunchParam()
     {
-        PlayerPrefs.SetInt(m_miniGameID + "_nextSubgame", m_launchParameter + 1);
+        PlayerPrefs.SetInt(m_miniGameID + "_nextSubgame", m_subGameIndex + 1);
     }
 
     protected virtual void Initialize()

@@ -45,7 +45,7 @@ public class CSE_SpeechBubble : CSE_Base
             if (m_trTarget != null)
             {
                 s_speechBubble.transform.position = m_trTarget.position;
-                Vector3 lS = s_speechBubble.transform.localScale;
+                Vector3 lS = s_speechBubbleScale;
                 Vector3 tS = m_trTarget.localScale;
                 s_speechBubble.transform.localScale = Vector3.Scale(lS, tS);
             }
@@ -115,6 +115,11 @@ public class CSE_SpeechBubble : CSE_Base
                 Debug.LogError("SpeedBubble prefab not found...");
                 return;
             }
+            s_speechBubbleScale = s_speechBubble.transform.localScale;
+        }
+        if (s_speechBubble == null)
+        {
+            return;
         }
         if (s_speechText == null)
         {
@@ -142,4 +147,5 @@ public class CSE_SpeechBubble : CSE_Base
     private bool m_speechBubbleActive = false;
     private bool m_speechBubbleAlreadyShowed = false;
     private static Material[] s_speechBubbleMaterials = null;
+    private static Vector3 s_speechBubbleScale;
 }

@@ -32,7 +32,7 @@ public class DLCManager : MonoBehaviour
 		if (StageIngame.IsAnyGUISliderActive)
 			return;
 
-		if (m_Stage != null) m_Stage = GameManager.GetInstance.GetCurrentStage as StageIngame;
+		if (m_Stage == null) m_Stage = GameManager.GetInstance.GetCurrentStage as StageIngame;
 		if (!InputManager.GetInstance().m_inputEnabled)
 		{
 			return;
