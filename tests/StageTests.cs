@@ -78,7 +78,8 @@ public class StageTests : GameTest {
         Assert.Equal(2, PlayerPrefs.GetInt("Burghof_stageState", 0));
     }
 
-    // GotoStage while a transition runs is refused (and StageTarget plays no start sound for it).
+    // GotoStage while a transition runs is refused (and StageTarget plays no start sound for it); one in the stage
+    // does nothing and leaves the stage target working once back in the menu.
     [Fact]
     public void GotoStageDuringTheTransitionIsBlocked() {
         BootToMenu(false);
@@ -87,6 +88,12 @@ public class StageTests : GameTest {
         Assert.False(GameManager.GetInstance.GotoStage("Burghof", transition));
         Assert.True(Until(GameManager.GameStates.Stage, 12f));
         Assert.Single(Player.log.FindAll(l => l.Contains("Stage registered: Burghof")));
+        GameManager.GetInstance.GotoStage("Burghof", transition);
+        Run(1f);
+        Assert.Equal(GameManager.GameStates.Stage, GameManager.GetInstance.GameState);
+        GameManager.GetInstance.ReturnToMenu("Burghof", false);
+        Assert.True(Until(GameManager.GameStates.Menu, 14f));
+        Enter();
     }
 
     // The back and overview buttons act only while the bookmark slider is out and input is on.
@@ -110,7 +117,8 @@ public class StageTests : GameTest {
         Assert.True(Until(GameManager.GameStates.Overview, 6f));
     }
 
-    // A stage bundle that cannot be loaded: the WWW error and GameManager's "Stage load failed"; the old stage stays.
+    // A stage bundle that cannot be loaded: the WWW error and GameManager's "Stage load failed"; the menu stays, its
+    // input back on.
     [Fact]
     public void MissingStageBundleFailsTheLoad() {
         BootToMenu(false);
@@ -121,6 +129,24 @@ public class StageTests : GameTest {
         Assert.True(Logged("Error loading assetBundle"));
         Assert.True(Logged("Stage load failed: error"));
         Assert.IsType<StageMap>(GameManager.GetInstance.GetCurrentStage);
-        Assert.Equal(GameManager.GameStates.Transition, GameManager.GetInstance.GameState);
+        Assert.Equal(GameManager.GameStates.Menu, GameManager.GetInstance.GameState);
+        Assert.True(InputManager.GetInstance().m_inputEnabled);
+        Assert.Equal(Vector3.zero, Camera.main.transform.position);    // the menu's place
+    }
+
+    // A menu bundle that cannot be loaded on the way back: the stage stays, with its input, and no way back is reported.
+    [Fact]
+    public void MissingMenuBundleKeepsTheStage() {
+        BootToMenu(true);
+        Enter();
+        Run(1f);
+        Application.streamingAssetsPath = m_dataFolder;
+        Do("click BookmarkArrowButton");
+        Do("click BackButton", 8f);
+        Assert.True(Logged("Stage load failed: error"));
+        Assert.IsType<StageIngame>(GameManager.GetInstance.GetCurrentStage);
+        Assert.Equal(GameManager.GameStates.Stage, GameManager.GetInstance.GameState);
+        Assert.True(InputManager.GetInstance().m_inputEnabled);
+        Assert.False(Logged("Zurueck zum Menu"));
     }
 }

@@ -243,6 +243,10 @@ public class GameManager : MonoBehaviour
             m_currentTransition = transition;
             StartCoroutine(TransitionSequenceToStage(targetStageName));
         }
+        else
+        {
+            m_blockStartButton = false; // no switch follows, which would clear it
+        }
         yield break;
     }
 
@@ -476,6 +480,15 @@ public class GameManager : MonoBehaviour
         else
         {
            Debug.LogError("Stage load failed: " + m_loadFeedback.m_Status.ToString());
+           // back to the menu as it was before the transition
+           m_stageLoader.DisableLoadIcon();
+           m_currentTransition.Hide(0.0f);
+           m_cameraBlender.enabled = true;
+           iTweenCameraAnimator.GetInstance.SetToPathStart(firstStageName, firstStageName + "LookAt", gameObject);
+           SoundManager.VolumeGlobalFadeIn(0.1f);
+           m_gameState = GameStates.Menu;
+           m_currentStage.SetGUI(true);
+           m_inputManager.EnableInput(true, true);
         }
         AppStatistics.PrintStats();
     }
@@ -592,14 +605,22 @@ public class GameManager : MonoBehaviour
             m_inputManager.EnableInput(true, true);
             m_gameState = GameStates.Menu;
             m_currentTransition.Remove(); // transitoin has now finished completely, remove from game
+            Tracking.Instance.TrackMenuSessionStart();
+            Tracking.Instance.TrackGameState(Tracking.TrackingGameState.Menu);
+            TestFlightSDK.PassCheckpoint("Zurueck zum Menu");
         }
         else
         {
             Debug.LogError("Stage load failed: " + m_loadFeedback.m_Status.ToString());
+            // still in the stage: its GUI and input back, so that the way back can be taken again
+            m_stageLoader.DisableLoadIcon();
+            m_currentTransition.Hide(0.0f);
+            m_cameraBlender.SetDynamic();
+            SoundManager.VolumeGlobalFadeIn(0.1f);
+            m_gameState = GameStates.Stage;
+            m_currentStage.SetGUI(true);
+            m_inputManager.EnableInput(true, true);
         }
         AppStatistics.PrintStats();
-        Tracking.Instance.TrackMenuSessionStart();
-        Tracking.Instance.TrackGameState(Tracking.TrackingGameState.Menu);
-        TestFlightSDK.PassCheckpoint("Zurueck zum Menu");
     }
 }
