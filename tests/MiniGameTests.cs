@@ -83,6 +83,16 @@ public class MiniGameTests : GameTest {
         Assert.True(bundle.m_instance == null);                              // destroyed
         Assert.True(bubble == null);                                           // the bubble with it
         Assert.Equal(SceneAssetbundle.LoadState.unloaded, bundle.m_loadState);
+        Assert.Equal(4, Scenes.Get<int>(SceneBundleManager.GetInstance, "m_loadedAssets"));   // the aux bundles only
+    }
+
+    // A stage with fewer aux bundles (here none) than its game bundles' indices starts its games all the same.
+    [Fact]
+    public void AStageWithoutAuxBundlesStartsItsGame() {
+        EnterStage(stage => stage.GetComponentInChildren<SceneBundleManager>().m_auxBundles = new SceneAssetbundle[0]);
+        Click(22f, "ClickArea");
+        RunTo(23.9f);
+        Assert.IsType<HiddenObjectsGame>(MiniGameManager.CurrentGame);
     }
 
     // The sequence 0, 2, 1 in two steps (0 2, then 1) on three bells; the test adds the game to the stage and its bundle

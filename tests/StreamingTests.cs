@@ -101,6 +101,18 @@ public class StreamingTests : GameTest {
         Assert.Null(GameObject.Find("Burghof_auxCastle(Clone)"));
     }
 
+    // A minigame's bundle loaded after the preload leaves the aux bundles' OnScreen/OffScreen as they are.
+    [Fact]
+    public void AGameBundleLeavesTheAuxBundlesAsTheyAre() {
+        EnterBurghof();
+        Look(-4.5f);
+        Assert.True(FlagsOn("West"));
+        Do("click ClickArea", 2f);
+        Assert.NotNull(MiniGameManager.CurrentGame);
+        Assert.True(FlagsOn("West"));
+        Assert.True(Volume("West", "Fountain") > 0f);
+    }
+
     // InteractableCrossBundleLinker finds its target by interaction ID at SceneBundleManager and passes play to it: an
     // Interactable plays, an Interactor is pressed or released as its trigger mode wants; other modes and unknown IDs
     // are reported.

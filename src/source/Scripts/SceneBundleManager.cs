@@ -863,17 +863,17 @@ public class SceneBundleManager : MonoBehaviour
 					Destroy(ooc);
 				}
 
-				// notify initial visibility
+				// notify initial visibility (game bundles are not culled: a game is played on screen)
 				if(m_preloadState == PreloadStatus.done)
 				{
-					ProcessVisibility(index, m_gameBundles[index].m_visibleX && m_gameBundles[index].m_visibleY);
+					m_gameBundles[index].NotifyOnScreen();
 				}
 				
-				// profiling...
+				// profiling... (game bundles after the aux bundles)
 				float lTime = Time.realtimeSinceStartup - time;
-				lTime = m_averAssetLoadTime[index] * m_assetLoadCount[index] + lTime;
-				m_assetLoadCount[index]++;
-				m_averAssetLoadTime[index] = lTime / m_assetLoadCount[index];
+				lTime = m_averAssetLoadTime[m_auxBundles.Length + index] * m_assetLoadCount[m_auxBundles.Length + index] + lTime;
+				m_assetLoadCount[m_auxBundles.Length + index]++;
+				m_averAssetLoadTime[m_auxBundles.Length + index] = lTime / m_assetLoadCount[m_auxBundles.Length + index];
 
 				m_gameBundles[index].m_instance.GetComponentInChildren<MiniGame>().StartGame();
 			}
@@ -892,6 +892,9 @@ public class SceneBundleManager : MonoBehaviour
 		placeholder.m_isLoaded = false;
 		
 		m_gameBundles[index].m_loadState = SceneAssetbundle.LoadState.unloaded;
+
+		// update asset counter
+		m_loadedAssets--;
 	}
 
 
@@ -923,7 +926,6 @@ public class SceneBundleManager : MonoBehaviour
 				while(m_unloadQueue.Count > 0)
 				{
 					int index = m_unloadQueue[0];
-					m_auxBundles[index].m_loadState = SceneAssetbundle.LoadState.unloading;
 
 					if(m_unloadQueue.Contains(index))
 						m_unloadQueue.Remove(index);
@@ -935,6 +937,7 @@ public class SceneBundleManager : MonoBehaviour
 						while(m_auxBundles[index].m_loadState == SceneAssetbundle.LoadState.abort)
 							yield return null;
 					}
+					m_auxBundles[index].m_loadState = SceneAssetbundle.LoadState.unloading;
 					
 					if(m_auxBundles[index].m_instance != null)
 					{
@@ -1476,8 +1479,8 @@ public class SceneBundleManager : MonoBehaviour
 		m_unloadQueue = new List<int>();
 		m_auxRenderer = new List<Renderer>();
 
-		m_averAssetLoadTime = new float[m_auxBundles.Length];
-		m_assetLoadCount = new int[m_auxBundles.Length];
+		m_averAssetLoadTime = new float[m_auxBundles.Length + m_gameBundles.Length];
+		m_assetLoadCount = new int[m_auxBundles.Length + m_gameBundles.Length];
 
 		m_crossReference = new Dictionary<string, InteractionBase>();
 	}

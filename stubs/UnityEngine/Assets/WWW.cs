@@ -78,6 +78,12 @@ namespace UnityEngine {
             }
         }
 
+        // Releases the downloaded data; an asset bundle already taken from it stays loaded.
+        public void Dispose() {
+            m_bytes = new byte[0];
+            m_text = null;
+        }
+
         // Replaces the texture's contents with the downloaded PNG or JPG image.
         public void LoadImageIntoTexture(Texture2D tex) {
             if (tex == null) {

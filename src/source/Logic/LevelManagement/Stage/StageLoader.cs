@@ -87,7 +87,10 @@ public class StageLoader : MonoBehaviour
 			case DeviceSelector.QualityLevel.LD: qualityLevel = "LD"; break;
 		}
 
-		// Start a download of the given URL
+		// Release the previous download (its asset bundle stays loaded), then start a download of the given URL
+		if (m_stageLoader != null) {
+			m_stageLoader.Dispose();
+		}
 		m_stageLoader = WWW.LoadFromCacheOrDownload (SceneBundleManager.AssetbundleBaseURL +
 		                                             bundleName + "_mainBundle_" + qualityLevel + ".assetbundle",
 		                                             (PlayerManager.GetInstance.m_mainVersion * 1000) + PlayerManager.GetInstance.m_subVersion);
