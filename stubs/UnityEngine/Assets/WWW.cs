@@ -93,11 +93,6 @@ namespace UnityEngine {
             tex.LoadImage(m_bytes);
         }
 
-        // Frees the downloaded data (the request itself is already done here).
-        public void Dispose() {
-            m_bytes = new byte[0];
-        }
-
         private void Fetch() {
             if (m_url == null) {
                 m_error = "URL is null";
