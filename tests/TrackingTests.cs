@@ -53,6 +53,19 @@ public class TrackingTests : GameTest {
         Assert.True(Logged("Flurry END SESSION"));
     }
 
+    // Level 0 loaded again: its tracker gives way to the persistent one, whose session goes on through the next load.
+    [Fact]
+    public void TheTrackerKeepsItsSessionWhenItsLevelLoadsAgain() {
+        Boot();
+        RunTo(9f);
+        Tracking tracking = Tracking.Instance;
+        Application.LoadLevel(0);
+        Run(2f);                                    // the preloader loads level 1 again
+        Assert.Same(tracking, Tracking.Instance);
+        Assert.True(FlurryAgent.Instance.SessionActive);
+        Assert.False(Logged("Flurry: session 2 started"));
+    }
+
     [Theory]
     [InlineData(5, "005%")]
     [InlineData(42, "042%")]

@@ -159,6 +159,12 @@ public class Tracking : MonoBehaviour
         {
             DontDestroyOnLoad(gameObject);
         }
+        else
+        {
+            // the persistent tracker keeps its session
+            Destroy(gameObject);
+            return;
+        }
 
         s_instance = this;
         m_loadingTime = new List<TrackingLoadTime>();
@@ -180,6 +186,10 @@ public class Tracking : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (s_instance != this)
+        {
+            return;
+        }
         FlurryAgent.Instance.onEndSession();
         Debug.Log("Flurry END SESSION");
     }
@@ -227,6 +237,7 @@ public class Tracking : MonoBehaviour
 
     public void TrackPlaySessionEnded()
     {
+        SendPlaySessionToFlurry();
         FlurrySDK.LogEndTimedEvent(c_playSession);
     }
 
@@ -323,7 +334,7 @@ public class Tracking : MonoBehaviour
         tmp.loadTime = Time.time - m_loadBeginTime;
 
         m_loadingTime.Add(tmp);
-        FlurrySDK.LogEndTimedEvent(c_load + "_" + contentName);
+        FlurrySDK.LogEndTimedEvent(c_load);
     }
 
     #endregion
@@ -359,7 +370,7 @@ public class Tracking : MonoBehaviour
             float zoomLevelTime = Time.time - m_zoomLevelUpdateTime;
             m_averageZoomLevel = m_averageZoomLevel * m_totalZoomLevelTime + zoomLevel * zoomLevelTime;
             m_totalZoomLevelTime += zoomLevelTime;
-            m_averageZoomLevel /= m_totalZoomLevelTime;
+            m_averageZoomLevel = m_totalZoomLevelTime > 0 ? m_averageZoomLevel / m_totalZoomLevelTime : zoomLevel;
         }
         else
         {
