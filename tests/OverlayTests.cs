@@ -2,6 +2,7 @@
 // host; and the rules they rest on. OverlayTest holds the overlay helpers that DialogTests and CreditsTests share.
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -49,7 +50,8 @@ public class OverlayTests : OverlayTest {
     }
 
     // A new player: move (scroll), trigger (an interactor), then the minigame tutorial that unlocks the minigames and
-    // is passed by pinching; each passed flag stored as it goes; the last leaves the stage GUI to the bookmark slider.
+    // is passed by starting a game, not by pinching; each passed flag stored as it goes; the last leaves the stage GUI
+    // to the bookmark slider.
     [Fact]
     public void J15_StageTutorialsFollowOneAnotherAsThePlayerLearns() {
         BootToMenu(false, "--platform", "Android");
@@ -75,14 +77,44 @@ public class OverlayTests : OverlayTest {
         Assert.Equal(LocaStringProvider.GetLocalizedString("tut_03"), tut.m_textMesh.text);
         Assert.True(Scenes.Get<bool>(games, "m_miniGamesUnlocked"));
 
-        Do("pinch 640 400 100 400", 0.8f);                                        // spread, then pinch back
-        Assert.Equal(0, Pref("miniGame"));
+        Do("pinch 640 400 100 400", 0.8f);                                        // spread, then pinch back: not the sign
         Do("pinch 640 400 400 100", 1.5f);
+        Assert.Equal(0, Pref("miniGame"));
+        Do("click ClickArea", 2f);                                                // the sign starts a game
         Assert.Equal(1, Pref("miniGame"));
         Assert.True(Hidden(tut));
+        Do("click 640 600", 1f);                                                  // its bubble, then close it
+        Do("click MiniGameCloseButton", 1f);
+        Assert.Null(MiniGameManager.CurrentGame);
         Assert.True(Until(() => Slider(Bookmarks) == "aside", 8f), "stage GUI");
         Assert.True(Hidden(tut));
         Assert.True(TutorialManager.IsScrollTutorialPassed() && TutorialManager.IsInteractTutorialPassed() && TutorialManager.IsMiniGameTutorialPassed());
+    }
+
+    // A low-memory device with the LD bundles, its tutorials not shown on all devices: every stage tutorial counts as
+    // passed, so the stage comes with its GUI and no tutorial; no tutorial fades as a game starts.
+    [Fact]
+    public void NoStageTutorialOnALowQualityDevice() {
+        Boot(() => {
+            string bundles = Path.Combine(m_dataFolder, "assetbundles");
+            Directory.CreateDirectory(bundles);
+            foreach (string f in Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "assetbundles"))) {
+                File.Copy(f, Path.Combine(bundles, Path.GetFileName(f).Replace("_HD.", "_LD.")));
+            }
+            Application.streamingAssetsPath = m_dataFolder;
+            SystemInfo.systemMemorySize = 256;
+            Player.RegisterLevel(1, "Game", () => {
+                Scenes.BuildLevel1();
+                GameObject.Find("TutorialGUI").GetComponent<TutorialManager>().m_showTutorialOnAllDevices = false;
+            });
+        }, "--platform", "Android", c_enterStage);
+        RunTo(21f);
+        Assert.Equal(DeviceSelector.QualityLevel.LD, GameManager.AssetBundleQualityLevel);
+        Assert.True(Until(() => Slider(Bookmarks) == "aside", 3f), "stage GUI");
+        Assert.True(Hidden(Tutorial));
+        Do("click ClickArea", 3f);                                                // a game starts: the tutorial ended
+        Assert.NotNull(MiniGameManager.CurrentGame);
+        Assert.False(Logged("NullReferenceException"));
     }
 
     // Reset: the T key in the editor (all PlayerPrefs go), or four fingers held on the screen for six seconds (only

@@ -137,7 +137,7 @@ public class TutorialManager : MonoBehaviour {
 	}
 	
 	public static void UserInputPinched(float pinchSum) {
-		if(s_instance != null && s_instance.m_stageTutorialActive && s_instance.m_tutorialPassedTrigger) {
+		if(s_instance != null && s_instance.m_stageTutorialActive && s_instance.m_tutorialPassedTrigger && !s_instance.m_tutorialPassedPinch) {
 			s_instance.m_totalCamPinchIn += Mathf.Max(0, pinchSum);
 			s_instance.m_totalCamPinchOut -= Mathf.Min(0, pinchSum);
 			float total = Mathf.Min(s_instance.m_totalCamPinchIn, 0.2f) + Mathf.Min(s_instance.m_totalCamPinchOut, 0.2f);
@@ -267,6 +267,7 @@ public class TutorialManager : MonoBehaviour {
 			if(m_stageTutorialActive) {
 				SetMiniGameTutorialPassed();
 			}
+			m_tutMiniGameIllu = null;
 		}
 		m_stageTutorialActive = false;
 		StartCoroutine("ReshowStageTutorialWithDelay");
@@ -320,6 +321,10 @@ public class TutorialManager : MonoBehaviour {
 	}
 	
 	private IEnumerator FadeGUI(bool fadeIn) {
+		if(m_tutIlluRnd == null) {
+			yield break;		// not set up: no tutorials on this device
+		}
+		
 		m_tutCamera.enabled = true;
 		
 		m_tutorialVisible = true;
@@ -512,6 +517,7 @@ public class TutorialManager : MonoBehaviour {
 			m_tutorialPassedMove = true;
 			m_tutorialPassedPinch = true;
 			m_tutorialPassedTrigger = true;
+			m_tutorialPassedMiniGame = true;
 		}
 	}
 	
