@@ -72,8 +72,13 @@ public class FontManager : MonoBehaviour
         Material mat = null;
         if( doInstantiate )
         {
-            mat = (Material)UnityEngine.Object.Instantiate( tMesh.font.material );
-            mat.hideFlags = HideFlags.DontSave;
+            // the text mesh keeps the one it got before
+            mat = tMesh.renderer.sharedMaterial;
+            if( mat == null || mat.name != tMesh.font.material.name + "_" + fClass )
+            {
+                mat = (Material)UnityEngine.Object.Instantiate( tMesh.font.material );
+                mat.hideFlags = HideFlags.DontSave;
+            }
             mat.color = s_instance.m_fontClassColors[ (int)fClass ];
             mat.name = tMesh.font.material.name + "_" + fClass;
         }

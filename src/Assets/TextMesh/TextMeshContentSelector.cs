@@ -50,7 +50,7 @@ public class TextMeshContentSelector : MonoBehaviour
 		
 		if(int.TryParse(fontSplit[fontSplit.Length-1], out intPart))
 		{
-			if(float.TryParse(fontSplit[fontSplit.Length-2], out floatPart))
+			if(float.TryParse(fontSplit[fontSplit.Length-2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatPart))
 			{
 				m_fontSize = (intPart * floatPart);
 			}

@@ -116,9 +116,10 @@ public class AtmoAudioBlender : MonoBehaviour
                     m_deviceIndex = i;
                     break;
                 }
-                else if (m_PerDeviceVolume[i].platform == AtmoPlatform.Android)
+                else if ((m_PerDeviceVolume[i].platform == AtmoPlatform.Android && Application.platform == RuntimePlatform.Android)
+                    || (m_PerDeviceVolume[i].platform == AtmoPlatform.iOS && Application.platform == RuntimePlatform.IPhonePlayer))
                 {
-                    //single device for Android
+                    //single device for this platform
                     m_deviceIndex = i;
                     break;
                 }

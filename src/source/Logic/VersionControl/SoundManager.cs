@@ -39,6 +39,9 @@ public class SoundManager : MonoBehaviour
     // Grund-F(ade)-Laustaerke der Clips (allgemein)
     private static float s_globalAudioVolume = 1.0f;
 
+    // the latest global fade; an older one stops (the delayed sounds play on)
+    private int m_globalFadeCount;
+
     void Awake()
     {
         // Audioclips holen
@@ -277,11 +280,11 @@ public class SoundManager : MonoBehaviour
     }
 
     private void StartFadeGlobalSound(bool fadeIn, float fadeTime, float delay) {
-        StopAllCoroutines();
-        StartCoroutine(FadeGlobalSound(fadeIn, fadeTime, delay));
+        m_globalFadeCount++;
+        StartCoroutine(FadeGlobalSound(fadeIn, fadeTime, delay, m_globalFadeCount));
     }
     
-    IEnumerator FadeGlobalSound(bool fadeIn, float fadeTime, float startDelay)
+    IEnumerator FadeGlobalSound(bool fadeIn, float fadeTime, float startDelay, int fadeCount)
     {
         if (startDelay > 0.0f) {
             yield return new WaitForSeconds(startDelay);
@@ -290,10 +293,13 @@ public class SoundManager : MonoBehaviour
         if (!fadeIn) {
             fadeTime *= -1.0f;
         }
-        while (fadeIn ? s_globalAudioVolume < 1.0f : s_globalAudioVolume > 0.0f)
+        while (fadeCount == m_globalFadeCount && (fadeIn ? s_globalAudioVolume < 1.0f : s_globalAudioVolume > 0.0f))
         {                 // Anstieg:Abfall
             s_globalAudioVolume += Time.deltaTime * fadeTime;
             yield return false;
+        }
+        if (fadeCount != m_globalFadeCount) {
+            yield break;
         }
         if (fadeIn) {
             s_globalAudioVolume = 1.0f;
