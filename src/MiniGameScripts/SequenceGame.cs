@@ -564,9 +564,9 @@ public class SequenceGame : MiniGame
 	void PlayCurrentSequence()
 	{
 		//determine current length (perfectFlawless)
-		bool playbackVersion = !(m_sequences[m_currentSequence].CurrentStatus == Sequence.Status.Complete);
+		bool gameVersion = !(m_sequences[m_currentSequence].CurrentStatus == Sequence.Status.Complete);
 
-		StartCoroutine("PlaySequence", !playbackVersion);
+		StartCoroutine("PlaySequence", !gameVersion);
 	}
 
 	IEnumerator PlaySequence(bool playbackVersion)
