@@ -30,7 +30,7 @@ public class PlayerManager : MonoBehaviour {
 	private string m_updateURL_androidTablet = "market://details?id=com.teldarix.wimmelburg";
 	private string m_updateURL_androidPhone = "market://details?id=com.teldarix.wimmelburg";
 	private bool m_updateAvailable;
-	private int m_updateCheckStatus; // 0=busy, 1=checked, -1=error
+	private UpdateCheck m_updateCheckStatus; // NotChecked while busy
 
 	public static int rc = -1;
 	public static int h = 383817231;
@@ -140,7 +140,7 @@ public class PlayerManager : MonoBehaviour {
 	}
 
 	public UpdateCheck UpdateChecked {
-		get { return (UpdateCheck)m_updateCheckStatus; }
+		get { return m_updateCheckStatus; }
 	}
 
 
@@ -168,7 +168,7 @@ public class PlayerManager : MonoBehaviour {
 		Caching.CleanCache ();
 
 		// string for checking online version
-		m_updateCheckStatus = 0;
+		m_updateCheckStatus = UpdateCheck.NotChecked;
 		StartCoroutine (CheckAppVersion ());
 		LocaStringProvider.CheckLanguage ();
 	}
@@ -270,14 +270,14 @@ public class PlayerManager : MonoBehaviour {
 					Debug.Log ("NEW SUB VERSION AVAILABLE FOR " + m_langVersion);
 					m_updateAvailable = true;
 				}
-				m_updateCheckStatus = 1;
+				m_updateCheckStatus = UpdateCheck.Checked;
 			} else {
 				Debug.LogError("Online version check: Parsing error!");
-				m_updateCheckStatus = -1;
+				m_updateCheckStatus = UpdateCheck.Error;
 			}
 		} else {
 			Debug.LogError("Online version check: Connection/Server error:\n" + www.error + string.Empty);
-			m_updateCheckStatus = -1;
+			m_updateCheckStatus = UpdateCheck.Error;
 		}
 	}
 
