@@ -81,7 +81,7 @@ public class InteractableWaitForReady : Interactable
 	 // */
 	protected IEnumerator DelayTrigger(Interactable target, float delay, int param, int playStopReset, int traceDepth)
 	{
-		if(traceDepth < 20 &&
+		if(traceDepth < c_maxTraceDepth &&
 			target.CheckSyncronizedInteractables() == true)
 		{
 			if(delay > 0)
