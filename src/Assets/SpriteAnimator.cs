@@ -119,7 +119,7 @@ public class InteractableSpriteAnimator : Interactable
 		// Prepare atlas animation stuff
 		// find sprite object in this gameObject
 		if(m_sprite == null)
-			m_sprite = (PackedSprite)GetComponent<PackedSprite>();
+			m_sprite = GetComponent<PackedSprite>();
 		
 		if(m_sprite == null)
 		{

@@ -154,7 +154,7 @@ public class DeviceSelector : MonoBehaviour
 			ApplyLowPerformanceSettings();
 		}
 		
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		
 		bool preferFixedPrecision = true;	
 		bool supportsDirectAlpha = false;
