@@ -61,29 +61,31 @@ public class RenderingHelperTests : GameTest {
     [Fact]
     public void SetRenderQueueSharesOnlyAMatchingMaterialAndQueue() {
         Material leaf = Scenes.Material("Leaf");
+        int leafQueue = leaf.renderQueue;
         Renderer[] r = new Renderer[4];
         TestLevel.Load(() => {
             for (int i = 0; i < 4; i++) {
                 r[i] = Scenes.Quad(Scenes.Obj("R" + i, null), "R" + i).renderer;
+                r[i].sharedMaterial = leaf;
             }
-            r[0].sharedMaterial = r[1].sharedMaterial = leaf;
             Scenes.Add<SetRenderQueue>(r[0].gameObject, s => s.m_renderQueue = SetRenderQueue.Queue.Layer2);
             Scenes.Add<SetRenderQueue>(r[0].gameObject, s => s.m_renderQueue = SetRenderQueue.Queue.Layer2);
-            Scenes.Add<SetRenderQueue>(r[1].gameObject, s => s.m_renderQueue = SetRenderQueue.Queue.Layer2);
-            Scenes.Add<SetRenderQueue>(r[2].gameObject, s => { s.m_renderQueue = SetRenderQueue.Queue.Layer3; s.m_isTransparent = false; });
-            Scenes.Add<SetRenderQueue>(r[3].gameObject, s => { s.m_renderQueue = SetRenderQueue.Queue.Layer1InteractorB; s.m_isGUI = true; });
+            Scenes.Add<SetRenderQueue>(r[1].gameObject, s => s.m_renderQueue = SetRenderQueue.Queue.Layer1InteractorA);
+            Scenes.Add<SetRenderQueue>(r[2].gameObject, s => { s.m_renderQueue = SetRenderQueue.Queue.Layer1InteractorA; s.m_isGUI = true; });
+            Scenes.Add<SetRenderQueue>(r[3].gameObject, s => { s.m_renderQueue = SetRenderQueue.Queue.Layer5; s.m_isTransparent = false; });
         });
         Run(0.1f);
-        // r0's second component and r1 matched r0's entry: the one shared material (one suffix)
-        Assert.Matches(new Regex(@"^Leaf_RQ\d{5}$"), r[0].sharedMaterial.name);
-        Assert.True(r[0].sharedMaterial == leaf && r[1].sharedMaterial == leaf);
-        Assert.Equal(new int[] { 2890, 2890, 1870, 3990 }, new int[] { r[0].sharedMaterial.renderQueue, r[1].sharedMaterial.renderQueue,
+        // one asset under three queues and a GUI one: each renderer at its own component's queue, the asset as it was
+        Assert.Equal(new int[] { 2890, 3000, 4000, 1830 }, new int[] { r[0].sharedMaterial.renderQueue, r[1].sharedMaterial.renderQueue,
             r[2].sharedMaterial.renderQueue, r[3].sharedMaterial.renderQueue });
-        Assert.Equal(HideFlags.HideAndDontSave, r[2].sharedMaterial.hideFlags);
+        Assert.Equal(new object[] { leafQueue, "Leaf", HideFlags.None }, new object[] { leaf.renderQueue, leaf.name, leaf.hideFlags });
+        // r0's second component matched r0's own entry (one suffix)
+        Assert.Matches(new Regex(@"^Leaf \(Instance\)_RQ\d{5}$"), r[0].sharedMaterial.name);
+        Assert.Equal(HideFlags.HideAndDontSave, r[3].sharedMaterial.hideFlags);
         SetRenderQueue.ClearMaterials();   // as StageLoader does on unloading a stage: nothing matches any more
         Scenes.Add<SetRenderQueue>(r[0].gameObject, s => s.m_renderQueue = SetRenderQueue.Queue.Layer2);
         Run(0.1f);
-        Assert.Matches(new Regex(@"^Leaf_RQ\d{5}_RQ\d{5}$"), r[0].sharedMaterial.name);
+        Assert.Matches(new Regex(@"^Leaf \(Instance\)_RQ\d{5}_RQ\d{5}$"), r[0].sharedMaterial.name);
     }
 
     [Fact]

@@ -64,7 +64,7 @@ public class SetRenderQueue : MonoBehaviour
 
 	void Start()
 	{
-		if(renderer != null && renderer.sharedMaterial != null)
+		if(renderer != null && renderer.material != null)
 		{
 			m = renderer.sharedMaterial;
 
