@@ -68,7 +68,7 @@ public class InteractableSetInteractorStatus : Interactable {
 		m_isReady = bParam;
 		
 		// stop infinite cycling or reset if no syncs are left
-		if (traceDepth < 20 && target.CheckSyncronizedInteractables()) {
+		if (traceDepth < c_maxTraceDepth && target.CheckSyncronizedInteractables()) {
 			if (delay > 0) {
 				yield return new WaitForSeconds(delay);
 			}
