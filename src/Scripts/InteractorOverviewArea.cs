@@ -10,31 +10,31 @@ using UnityEngine;
 /// </summary>
 public class InteractorOverviewArea : Interactor
 {
-	private static InteractorOverviewArea m_instance;
+	private static InteractorOverviewArea s_instance;
 	public int m_layer = 31;
 	
 	public static void EnableArea()
 	{
-		m_instance.m_isActive = true;
-		m_instance.enabled = true;
-		m_instance.gameObject.layer = 0;
+		s_instance.m_isActive = true;
+		s_instance.enabled = true;
+		s_instance.gameObject.layer = 0;
 	}
 	public static void DisableArea()
 	{
-		m_instance.m_isActive = false;
-		m_instance.enabled = false;
-		m_instance.gameObject.layer = m_instance.m_layer;
+		s_instance.m_isActive = false;
+		s_instance.enabled = false;
+		s_instance.gameObject.layer = s_instance.m_layer;
 	}
 
 	public static int GetLayer
 	{
 		get
 		{
-			if(m_instance == null)
+			if(s_instance == null)
 			{
 				return LayerMask.NameToLayer("OverviewClickarea");
 			}
-			return m_instance.m_layer;
+			return s_instance.m_layer;
 		}
 	}
 	
@@ -59,7 +59,7 @@ public class InteractorOverviewArea : Interactor
 	
 	protected override void OnAwake()
 	{
-		m_instance = this;
+		s_instance = this;
 		DisableArea();
 		base.OnAwake();
 	}
