@@ -1,4 +1,4 @@
-// The example host: what scrolling, zooming and GUI clicks need in level 1 (jobs J5, J6): the values the scene gives the
+// The example host: what scrolling, zooming and GUI clicks need in level 1: the values the scene gives the
 // main camera's CameraScrolling, and the tutorial overlay's GUI collider (RegisterGUICollider with the tutorial camera),
 // which InputManager tests presses against so that one on the shown tutorial reaches no world object.
 using UnityEngine;

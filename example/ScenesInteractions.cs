@@ -1,4 +1,4 @@
-// The example host: the Burghof stage's interactive objects (jobs J8, J12): the rooster, a clickable object whose
+// The example host: the Burghof stage's interactive objects: the rooster, a clickable object whose
 // receivers walk it along an iTween path, flap its wings (a PackedSprite clip) and, half a second on, let it crow; three
 // seconds on a Start2Stop link stops the wings. Its clickable logs each trigger (m_enableDebugLog); the host's Watch
 // prints what it sees of it.

@@ -1,4 +1,4 @@
-// The example host: the Burghof stage's minigames (jobs J13, J14): the MiniGameManager with its GUI group and on/off
+// The example host: the Burghof stage's minigames: the MiniGameManager with its GUI group and on/off
 // buttons, one hidden-objects game behind a MiniGamePlaceholder, its game bundle, and the Resources the minigame code
 // loads (registered here, while RegisterAll builds the stage after Player.Reset).
 //

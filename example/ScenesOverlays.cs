@@ -1,4 +1,4 @@
-// The example host: the overlays over the game (jobs J15-J18, J21, J23): the quit dialog and the licence dialog of
+// The example host: the overlays over the game: the quit dialog and the licence dialog of
 // level 1, the Burghof stage's DLC screen and the menu's credits on the back of the map. (The tutorial overlay is
 // BuildTutorial's, the bookmark slider BuildStageGUI's.)
 //

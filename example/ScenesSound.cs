@@ -1,5 +1,5 @@
-// The example host: the sound buttons of the menu map and of the stage's bookmark slider (J19), the stage's ambient
-// audio blender (J19) and the menu's update banner (J20).
+// The example host: the sound buttons of the menu map and of the stage's bookmark slider, the stage's ambient
+// audio blender and the menu's update banner.
 using UnityEngine;
 
 public static partial class Scenes {

@@ -1,4 +1,4 @@
-// The example host: the "Burghof" stage bundle and the menu's stage target that leads into it (jobs J2, J3, J4).
+// The example host: the "Burghof" stage bundle and the menu's stage target that leads into it.
 // Other parts of the host add their objects to the stage, the menu and level 1 through the partial methods below.
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// The example host: the Burghof stage's aux bundles, streamed by SceneBundleManager by what the camera sees (job J7).
+// The example host: the Burghof stage's aux bundles, streamed by SceneBundleManager by what the camera sees.
 // Each is a bundle file (a placeholder in StreamingAssets/assetbundles) whose main asset is a prefab built here, its
 // table entry in the stage's SceneBundleManager as the build tool (SceneBundleManager.CreateBundleData) leaves it:
 // bounds from its renderers, and an OnOffComponents on the bundle's root naming what is told OnScreen/OffScreen.

@@ -1,4 +1,4 @@
-// J1 Boot: from level 0 through the splash to the menu, as the example host plays it.
+// Boot: from level 0 through the splash to the menu, as the example host plays it.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J27 Build tools: AssetData's asset groups and their bounds, and SceneBundleManager.CreateBundleData making a stage's
+// Build tools: AssetData's asset groups and their bounds, and SceneBundleManager.CreateBundleData making a stage's
 // bundle tables from them, as the build script runs them over a stage scene; and the rules they rest on.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J6 Clicks on GUI and world, in the Burghof stage reached from the start: a press on a registered GUI collider (the
+// Clicks on GUI and world, in the Burghof stage reached from the start: a press on a registered GUI collider (the
 // shown tutorial's RegisterGUICollider, seen by the tutorial camera) is taken by the GUI and reaches no world object
 // while one beside it does; a release off the stage's GUI areas shows VisualClickFeedback at the click; a finger goes
 // pressed -> held -> dragged -> released.

@@ -1,4 +1,4 @@
-// J21 Credits: from the start, as the example host plays them, with clicks fed to the host; and the rules they rest on.
+// Credits: from the start, as the example host plays them, with clicks fed to the host; and the rules they rest on.
 using UnityEngine;
 using Xunit;
 

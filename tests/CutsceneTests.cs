@@ -1,4 +1,4 @@
-// J14 Cutscenes: a Cutscene built by the test in the example's Burghof stage plays its speech bubble element (the
+// Cutscenes: a Cutscene built by the test in the example's Burghof stage plays its speech bubble element (the
 // bubble with its localized text until a click on the editor, a touch on a device), then sends the trigger event and,
 // the given length later, the callback to its receiver.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// J28 Debug tools: each in a scene the test builds (FPSHeatMap in the example's menu, as a debug build has it),
+// Debug tools: each in a scene the test builds (FPSHeatMap in the example's menu, as a debug build has it),
 // driven by frames, clicks on their GUI buttons, keys and clicks on the world; what they count, log and load asserted.
 using System;
 using System.Collections.Generic;

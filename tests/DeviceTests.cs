@@ -1,4 +1,4 @@
-// J25 DeviceSelector (device, quality level, GUI scale, camera FOV) and iOSRotation; TestLevel, for the tests that build
+// DeviceSelector (device, quality level, GUI scale, camera FOV) and iOSRotation; TestLevel, for the tests that build
 // their own scene: a level loaded as Unity loads one (built whole, then Awake), a main camera, and the mouse as the host
 // feeds it.
 using System;

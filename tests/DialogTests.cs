@@ -1,4 +1,4 @@
-// J17 Quit dialog, J18 licence dialog, J23 DLC screen: from the start, as the example host plays them, with input fed
+// Quit dialog, licence dialog, DLC screen: from the start, as the example host plays them, with input fed
 // to the host; and the rules they rest on.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J12 the logic interactables: random, sequencer, condition, counter, wait-for-ready, set interactor status, invoke
+// The logic interactables: random, sequencer, condition, counter, wait-for-ready, set interactor status, invoke
 // script; which receivers each triggers, and when.
 using System;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J12 Interactables and the Interactable rules J8 rests on, each in a scene the test builds: what it computes
+// Interactables and the Interactable rules the clicks rest on, each in a scene the test builds: what it computes
 // (positions, frames, offsets, volumes, which receivers were triggered and when).
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// J8 Click interactions (the rooster in the example's Burghof stage, from the start) and the interactor rules: trigger
-// modes, ready flags, re-enable delay; J9 drags to a cloud, J10 camera-position triggers, J11 map items.
+// Click interactions (the rooster in the example's Burghof stage, from the start) and the interactor rules: trigger
+// modes, ready flags, re-enable delay; drags to a cloud, camera-position triggers, map items.
 using System;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J22 Localisation and fonts: LocaStringProvider's strings in the player's language (the customLanguage preference),
+// Localisation and fonts: LocaStringProvider's strings in the player's language (the customLanguage preference),
 // TextMeshContentSelector's text, font and size, FontManager's per-language fonts and class colours, EditorLocaChecker's
 // buttons and SetTextTester's keys.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J13 Minigames: the example's Burghof stage on a touch screen with the stage tutorials passed (so the minigames are
+// Minigames: the example's Burghof stage on a touch screen with the stage tutorials passed (so the minigames are
 // unlocked), its hidden-objects game played from its launch icon to its end; a sequence game the test adds to the stage;
 // cancel and retry; the on/off buttons.
 using System.Collections.Generic;

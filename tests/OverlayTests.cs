@@ -1,4 +1,4 @@
-// J15 Tutorial overlay and J16 bookmark slider: from the start, as the example host plays them, with input fed to the
+// Tutorial overlay and bookmark slider: from the start, as the example host plays them, with input fed to the
 // host; and the rules they rest on. OverlayTest holds the overlay helpers that DialogTests and CreditsTests share.
 using System.Collections.Generic;
 using System.Globalization;

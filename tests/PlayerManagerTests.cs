@@ -1,4 +1,4 @@
-// J30 PlayerManager calls: the start count and stage states in PlayerPrefs, CurrentLanguage, GotoUpdatePage, and the
+// PlayerManager calls: the start count and stage states in PlayerPrefs, CurrentLanguage, GotoUpdatePage, and the
 // licence helpers prc, StoreValidLicenseDate and CheckStringData as they are written (no key is made for them).
 using System.Text;
 using UnityEngine;

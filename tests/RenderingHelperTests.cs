@@ -1,4 +1,4 @@
-// J26 Rendering helpers: each in a scene the test builds (StartButtonFlash in the example's menu), driven as the game
+// Rendering helpers: each in a scene the test builds (StartButtonFlash in the example's menu), driven as the game
 // drives it (messages, frames, the calls GameManager and StageLoader make), its result asserted.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// J29 RSA.SimpleParseASN1 (internal to the game's assembly, so called by reflection): modulus and exponent out of a
+// RSA.SimpleParseASN1 (internal to the game's assembly, so called by reflection): modulus and exponent out of a
 // Base64 SubjectPublicKeyInfo made here, read through Mono.Security.ASN1 found by name.
 using System;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// J5 Scroll and zoom, in the Burghof stage reached from the start: a mouse or touch drag moves the camera through
+// Scroll and zoom, in the Burghof stage reached from the start: a mouse or touch drag moves the camera through
 // InputManager and CameraScrolling (speed, drag, speed cap, limits, SmoothDamp back inside, rubber borders), a
 // two-finger pinch zooms within the pinch limits, the editor keys O/I zoom and Space runs time at ten times; Tracking
 // gets the zoom level.

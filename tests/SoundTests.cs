@@ -1,4 +1,4 @@
-// J19 Sound: the sound buttons toggle the global audio (Stage.ToggleGlobalAudio -> SoundManager), music and global
+// Sound: the sound buttons toggle the global audio (Stage.ToggleGlobalAudio -> SoundManager), music and global
 // fades on the way into a stage, delayed sounds, and AtmoAudioBlender's blend by the camera's height.
 using UnityEngine;
 using Xunit;

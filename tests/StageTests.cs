@@ -1,4 +1,4 @@
-// J2 Enter a stage, J3 back to the menu, J4 overview and back: from the start, as the example host plays them, with
+// Enter a stage, back to the menu, overview and back: from the start, as the example host plays them, with
 // clicks fed to the host's input; and the rules these journeys rest on. A returning player (BootToMenu(true): tutorials
 // passed) sees the stage GUI (bookmark slider) on entering.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J7 Scene streaming: SceneBundleManager loads the Burghof stage's aux bundles (example/ScenesStreaming.cs), tells them
+// Scene streaming: SceneBundleManager loads the Burghof stage's aux bundles (example/ScenesStreaming.cs), tells them
 // OnScreen/OffScreen by what the camera sees, fades them, unloads them on leaving; cross-bundle references.
 using UnityEngine;
 using Xunit;

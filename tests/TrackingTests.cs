@@ -1,4 +1,4 @@
-// J24 Analytics: Tracking's events reach the FlurryAgent stand-in (none in the editor), session counts persist,
+// Analytics: Tracking's events reach the FlurryAgent stand-in (none in the editor), session counts persist,
 // the session ended when the game quits, minigame events, the time-weighted average zoom level, and TestFlightSDK
 // checkpoints.
 using System.Collections.Generic;

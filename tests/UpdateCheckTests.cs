@@ -1,4 +1,4 @@
-// J20 Update check: PlayerManager fetches its version list over HTTP (WWW, from its fixed URL, sent here to a server on
+// Update check: PlayerManager fetches its version list over HTTP (WWW, from its fixed URL, sent here to a server on
 // this machine through the http_proxy variable), compares the versions, and the menu's UpdateBanner shows itself or
 // goes; a click on it opens the store page.
 using System;
