@@ -10,7 +10,7 @@ public class CreditsTests : OverlayTest {
     // The credits sign on the map: the camera flips over the map (FlipMap) to its back, where the localized credits in
     // the credits font fade in and scroll up; a click on them flies back and fades them out.
     [Fact]
-    public void J21_CreditsRollBehindTheMap() {
+    public void CreditsRollBehindTheMap() {
         BootToMenu(false);
         CreditsAnimator credits = Find<CreditsAnimator>();
         TextMesh text = GameObject.Find("CreditsText").GetComponent<TextMesh>();

@@ -26,7 +26,7 @@ public class DialogTests : OverlayTest {
     // The back key shows the dialog over the stage: the tutorial fades out and world clicks under the dialog are kept
     // out; cancel restores all; the back key again hides it; quit ends the game.
     [Fact]
-    public void J17_BackKeyShowsTheQuitDialogAndQuitEndsTheGame() {
+    public void BackKeyShowsTheQuitDialogAndQuitEndsTheGame() {
         BootToMenu(false);
         Enter();
         TutorialManager tut = Tutorial;
@@ -74,7 +74,7 @@ public class DialogTests : OverlayTest {
     // The licence stand-in refuses: the refusal is tracked and the dialog shows from the start, keeping a click and a
     // drag out of the world; the back key still reaches the quit dialog, which pauses it and gives it back on cancel.
     [Fact]
-    public void J18_LicenceDialogKeepsTheInputOutAndTheQuitDialogPausesIt() {
+    public void LicenceDialogKeepsTheInputOutAndTheQuitDialogPausesIt() {
         BootToLicenceDialog(null);
         Assert.True(Until(GameManager.GameStates.Menu, 12f), "not in the menu");
         CheckAndShowDialog licence = Find<CheckAndShowDialog>();
@@ -101,7 +101,7 @@ public class DialogTests : OverlayTest {
     // The DLC button on the rolled-out bookmarks: the screen and its close button slide in, the stage GUI goes and
     // input is off, the opening counted; the close button slides them out and gives input and the GUI back.
     [Fact]
-    public void J23_DLCScreenSlidesInAndOut() {
+    public void DLCScreenSlidesInAndOut() {
         BootToMenu(true);
         Enter();
         Assert.True(Until(() => Slider(Bookmarks) == "aside", 3f));

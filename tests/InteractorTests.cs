@@ -9,7 +9,7 @@ public class InteractorTests : GameTest {
     // From the start into Burghof; a click on the rooster walks it along its path, flaps its wings (all four frames),
     // 0.5 s on crows at full volume, 3 s on stops the wings (Start2Stop); a click while it walks does nothing.
     [Fact]
-    public void J8_ClickOnTheRoosterRunsItsChain() {
+    public void ClickOnTheRoosterRunsItsChain() {
         Boot(c_enterStage);
         RunTo(12.5f);
         Assert.True(Until(GameManager.GameStates.Stage, 17.5f), "not in the stage");
@@ -103,7 +103,7 @@ public class InteractorTests : GameTest {
     // A drag (through InputManager) on a dragable object speeds its cloud up by |d|^1.4 * 20000, d the move over the
     // screen width; the speed eases back to m_speed by a sixth a frame (5.28 further for 10.24 px), wrapping around.
     [Fact]
-    public void J9_DragPushesTheCloudAroundItsLimits() {
+    public void DragPushesTheCloudAroundItsLimits() {
         Camera cam = Ia.Scene();
         Ia.New<InputManager>("Input", i => i.m_inputEnabled = true);
         InteractableCloudAnimator plain = Cloud("Plain", -2f), pushed = Cloud("Pushed", 1f);
@@ -140,7 +140,7 @@ public class InteractorTests : GameTest {
     [InlineData(Mode.ActivateOnRelease, "play@1.27")]
     [InlineData(Mode.DeactivateOnPress, "stop@0.63, stop@1.73")]
     [InlineData(Mode.WhilePressed, "play@0.63, stop@1.27, play@1.73")]
-    public void J10_CameraPositionTriggersOnTheAreaItsIn(Mode mode, string expected) {
+    public void CameraPositionTriggersOnTheAreaItsIn(Mode mode, string expected) {
         Camera cam = Ia.Scene(20f);
         Probe p = Ia.New<Probe>("Receiver");
         Ia.New<InteractorCameraPosition>("Area", c => {
@@ -163,7 +163,7 @@ public class InteractorTests : GameTest {
     [InlineData(0, "normal", "pushed")]
     [InlineData(2, "visited", "pushed")]
     [InlineData(3, "disabled", "disabled")]
-    public void J11_MapItemTexturesFollowTheStageState(int stored, string state, string pressed) {
+    public void MapItemTexturesFollowTheStageState(int stored, string state, string pressed) {
         Ia.Scene();
         Ia.New<PlayerManager>("PlayerManager");
         if (stored > 0) {

@@ -53,7 +53,7 @@ public class OverlayTests : OverlayTest {
     // is passed by starting a game, not by pinching; each passed flag stored as it goes; the last leaves the stage GUI
     // to the bookmark slider.
     [Fact]
-    public void J15_StageTutorialsFollowOneAnotherAsThePlayerLearns() {
+    public void StageTutorialsFollowOneAnotherAsThePlayerLearns() {
         BootToMenu(false, "--platform", "Android");
         Enter();
         TutorialManager tut = Tutorial;
@@ -149,7 +149,7 @@ public class OverlayTests : OverlayTest {
     // the GUI area and the arrow's state follow. The other slider (the minigame GUI, out as a minigame shows its
     // progress) gives way when the bookmarks roll out.
     [Fact]
-    public void J16_ArrowButtonAndMenuKeySlideTheBookmarks() {
+    public void ArrowButtonAndMenuKeySlideTheBookmarks() {
         BootToMenu(true);
         Enter();
         GUISlider bookmarks = Bookmarks;

@@ -14,7 +14,7 @@ public class StageTests : GameTest {
     }
 
     [Fact]
-    public void J2_ClickOnTheStageTargetEntersTheStage() {
+    public void ClickOnTheStageTargetEntersTheStage() {
         BootToMenu(false);
         Assert.Equal(1, PlayerPrefs.GetInt("Burghof_stageState", 0));    // the map item's "normal"
         Enter();
@@ -34,7 +34,7 @@ public class StageTests : GameTest {
     }
 
     [Fact]
-    public void J3_BackButtonReturnsToTheMenu() {
+    public void BackButtonReturnsToTheMenu() {
         BootToMenu(true);
         Enter();
         Run(1f);                                                        // the slider comes in aside
@@ -57,7 +57,7 @@ public class StageTests : GameTest {
     // The overview, then a click on the overview area returns to the stage at the clicked place, clamped by the
     // camera's scroll limits (CameraScrolling.SetWithinLimits).
     [Fact]
-    public void J4_OverviewAndBackAtTheClickedPlace() {
+    public void OverviewAndBackAtTheClickedPlace() {
         BootToMenu(true);
         Enter();
         Run(1f);                                                        // the slider comes in aside

@@ -37,7 +37,7 @@ public class StreamingTests : GameTest {
     }
 
     [Fact]
-    public void J7_BundlesComingIntoViewAreToldOnScreenAndLeavingOnesOffScreen() {
+    public void BundlesComingIntoViewAreToldOnScreenAndLeavingOnesOffScreen() {
         EnterBurghof();
         // preloaded in the flight; at the start view only the market is on screen, and all are faded in
         Assert.Equal(4, Scenes.Get<int>(SceneBundleManager.GetInstance, "m_loadedAssets"));
